@@ -1,6 +1,7 @@
 /*
  * STAND-IN for the mass-spectrometry data-analysis core, which cannot be had here: the enums of
- * scan types, polarities and chromatography that its data and the method setup library share.
+ * scan types, polarities, separation techniques and noise algorithms that its data and the
+ * method setup library share.
  */
 using System;
 
@@ -20,6 +21,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis
         NeutralLoss = 16,
     }
 
+    /// <summary>
+    /// Ion polarity of a scan; UnSpecified and DontCare match either polarity when extracting.
+    /// </summary>
     public enum IonPolarity
     {
         Positive,
@@ -28,16 +32,20 @@ namespace Agilent.MassSpectrometry.DataAnalysis
         DontCare,
     }
 
-    public enum ChromatographyType
-    {
-        GC,
-        LC,
-    }
-
     public enum SeparationTechnique
     {
         Unspecified,
         GC,
         LC,
+    }
+
+    /// <summary>
+    /// How SNRCalculator measures the noise of a noise region: PeakToPeak is the largest minus the
+    /// smallest abundance, RMS the root mean square deviation from the region's mean.
+    /// </summary>
+    public enum NoiseType
+    {
+        PeakToPeak,
+        RMS,
     }
 }
