@@ -385,7 +385,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
             {
                 Environment.SetEnvironmentVariable("PATH", path);
             }
+            // The two openers run at once, so their lines come in either order.
             string[] opened = File.ReadAllLines(log);
+            Array.Sort(opened, StringComparer.Ordinal);
             Assert.EndsWith("/CheckBatchFiles.html", opened[0]);
             Assert.EndsWith("/CheckBatchFiles.html#5202", opened[1]);
         }
