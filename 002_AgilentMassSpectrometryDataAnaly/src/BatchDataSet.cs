@@ -6,6 +6,7 @@
 using System;
 using System.Data;
 using System.IO;
+using System.Linq;
 using Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils;
 
 namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
@@ -77,6 +78,28 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                 }
             }
             return null;
+        }
+
+        /// <summary>
+        /// The highest abundance of the compound's chromatogram, extracted as the compound row
+        /// says, over the samples that have a data file; 0 when there is none.
+        /// </summary>
+        public double GetFixedYScaleForChromatogram(TargetCompoundRow compoundRow)
+        {
+            double yScale = 0;
+            foreach (BatchRow row in Batch.Select("DataFileName IS NOT NULL"))
+            {
+                IMSDataAccess data = MSDataAccess.OpenSampleData(this, row.BatchID, row.SampleID, DataItemNavigator.GetFullSampleDataPath(this, row));
+                try
+                {
+                    yScale = data.GetCompoundChromatogram(compoundRow, false).YValues.Concat(new[] { yScale }).Max();
+                }
+                finally
+                {
+                    data.CloseSampleData();
+                }
+            }
+            return yScale;
         }
 
         /// <summary>

@@ -12,6 +12,7 @@ using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Xml;
+using Agilent.CommandContext;
 using Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils.Security;
 
 namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
@@ -19,8 +20,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
     public class MethodDataSet : QuantitationDataSet
     {
         private const short MethodID = -1;
-        private const double DefaultMZExtractionWindow = 0.5;
-        private const string DefaultMZExtractionWindowUnits = "AMU";
+        internal const double DefaultMZExtractionWindow = 0.5;
+        internal const string DefaultMZExtractionWindowUnits = "AMU";
         private const double DefaultQualifierUncertainty = 20.0;
 
         private BatchAttributes batchAttributes;
@@ -450,6 +451,73 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             BatchRow sampleRow = Batch.FindByBatchIDSampleID(MethodID, MethodID);
             sampleRow.DataFileName = Path.GetFileName(fullPath);
             sampleRow.DataPathName = Path.GetDirectoryName(fullPath);
+        }
+
+        /// <summary>
+        /// Records how the method's sample was acquired in its sample row.
+        /// </summary>
+        public void SetSampleAttributes(SeparationTechnique separationTechnique, ChromatographyType chromatographyType)
+        {
+            BatchRow sampleRow = Batch.FindByBatchIDSampleID(MethodID, MethodID);
+            sampleRow["SeparationTechnique"] = separationTechnique.ToString();
+            sampleRow["ChromatographyType"] = chromatographyType.ToString();
+        }
+
+        /// <summary>
+        /// Makes the batch sample the method's sample: its data folder and how it was acquired.
+        /// </summary>
+        public void SetSampleAttributes(BatchRow batchRow, SeparationTechnique separationTechnique, ChromatographyType chromatographyType)
+        {
+            SetSampleNameAndPath(DataItemNavigator.GetFullSampleDataPath((BatchDataSet)batchRow.Table.DataSet, batchRow));
+            SetSampleAttributes(separationTechnique, chromatographyType);
+        }
+
+        /// <summary>
+        /// Adds the compound of the acquisition method with productMz as its quant ion at the
+        /// retention time, in the time segment (segment 1 when null), integrated with the default
+        /// integrator for the chromatography of the method's sample.
+        /// </summary>
+        public TargetCompoundRow AddCompoundFromAcquisition(TargetCompoundRowId id, ITimeSegment timeSegment, IAcquisitionCompound acqCompound, double productMz, double retentionTime)
+        {
+            TargetCompoundRow row = TargetCompound.NewTargetCompoundRow();
+            row.BatchID = id.BatchID;
+            row.SampleID = id.SampleID;
+            row.CompoundID = id.CompoundID;
+            row.CompoundName = acqCompound.Name;
+            row.ScanType = Enums.ToScanType(acqCompound.ScanType).ToString();
+            row.IonPolarity = acqCompound.GetScanElement(productMz).IonPolarity.ToString();
+            row.SelectedMZ = acqCompound.PrecursorIonMZ;
+            row.MZ = productMz;
+            row.RetentionTime = retentionTime;
+            if (timeSegment != null)
+            {
+                row.TimeSegment = timeSegment.Number;
+            }
+            row.Integrator = ChromatographyType.LC.ToString().Equals(Batch.FindByBatchIDSampleID(MethodID, MethodID)["ChromatographyType"]) ?
+                MethodSetupConfig.DefaultIntegratorForLC : MethodSetupConfig.DefaultIntegratorForGC;
+            InitTargetCompoundRow(row);
+            UpdateTransition(row);
+            TargetCompound.AddTargetCompoundRow(row);
+            return row;
+        }
+
+        /// <summary>
+        /// Adds the product ion of the acquisition compound as a qualifier with the relative
+        /// response (percent).
+        /// </summary>
+        public TargetQualifierRow AddQualifierFromAcquisition(TargetQualifierRowId id, IAcquisitionCompound acqCompound, double productMz, double relativeResponse)
+        {
+            TargetQualifierRow row = TargetQualifier.NewTargetQualifierRow();
+            row.BatchID = id.BatchID;
+            row.SampleID = id.SampleID;
+            row.CompoundID = id.CompoundID;
+            row.QualifierID = id.QualifierID;
+            row.SelectedMZ = acqCompound.PrecursorIonMZ;
+            row.MZ = productMz;
+            row.RelativeResponse = relativeResponse;
+            InitTargetQualifierRow(row);
+            TargetQualifier.AddTargetQualifierRow(row);
+            return row;
         }
 
         /// <summary>

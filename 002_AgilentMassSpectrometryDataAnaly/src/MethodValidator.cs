@@ -357,7 +357,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             {
                 if (validRTFlag)
                 {
-                    IMSDataAccess dataAccess = sMethodSetup.CompoundSetup.DataAccess;
+                    IMSDataAccess dataAccess = ((CompoundSetup)sMethodSetup.CompoundSetup).DataAccess;
                     if (dataAccess != null)
                     {
                         IRange chromatographicRange = dataAccess.GetChromatographicRange();
@@ -635,7 +635,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             }
             else if (sMethodSetup != null)
             {
-                IMSDataAccess acqData = sMethodSetup.CompoundSetup.DataAccess;
+                IMSDataAccess acqData = ((CompoundSetup)sMethodSetup.CompoundSetup).DataAccess;
                 if (acqData != null)
                 {
                     Signal[] acquiredSignals = acqData.GetAcquiredSignals();

@@ -1,6 +1,7 @@
 /*
  * The Batch table: one row per sample of a batch, keyed by BatchID and SampleID; BatchID -1 and
- * SampleID -1 is the method's own sample.
+ * SampleID -1 is the method's own sample. SeparationTechnique and ChromatographyType hold the names
+ * of the sample's acquisition kind.
  */
 using System.Data;
 
@@ -16,7 +17,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                 AddColumns(typeof(short),
                     "BatchID CalibrationReferenceSampleID SampleID");
                 AddColumns(typeof(string),
-                    "DataFileName DataPathName LevelName SampleType");
+                    "ChromatographyType DataFileName DataPathName LevelName SampleType SeparationTechnique");
                 AddColumns(typeof(double),
                     "Dilution SampleAmount TotalSampleAmount");
                 SetPrimaryKey("BatchID SampleID");
