@@ -7,7 +7,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Agilent.MassSpectrometry.DataAnalysis;
 using Xunit;
 
 namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
