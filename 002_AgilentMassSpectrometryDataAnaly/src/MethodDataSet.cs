@@ -105,7 +105,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
         /// </summary>
         public void ImportFromSample(short batchId, short sampleId)
         {
-            ImportSample(CommandContext.BatchDataSet, batchId, sampleId);
+            ImportSample(CommandContext.BatchDataSet, batchId, sampleId, false);
         }
 
         /// <summary>
@@ -115,7 +115,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
         {
             QuantitationDataSet file = ReadFile(path);
             batchAttributes.LoadFromExtendedProperties(file);
-            ImportSample(file, MethodID, MethodID);
+            ImportSample(file, MethodID, MethodID, true);
             methodFilePath = path;
         }
 
@@ -521,9 +521,11 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
         }
 
         /// <summary>
-        /// Replaces the method by the sample's row values, compounds, qualifiers and levels.
+        /// Replaces the method by the sample's compounds, qualifiers and levels, and with
+        /// withSampleRow (a method file) by its sample row's values too; a batch sample's row stays
+        /// the batch's, the method's sample row keeps the data file it was given.
         /// </summary>
-        private void ImportSample(QuantitationDataSet source, short batchId, short sampleId)
+        private void ImportSample(QuantitationDataSet source, short batchId, short sampleId, bool withSampleRow)
         {
             BeginChange();
             try
@@ -531,7 +533,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                 ClearMethod();
                 BatchRow sourceSample = source.Batch.FindByBatchIDSampleID(batchId, sampleId);
                 BatchRow sampleRow = Batch.FindByBatchIDSampleID(MethodID, MethodID);
-                if (sourceSample != null)
+                if (sourceSample != null && withSampleRow)
                 {
                     foreach (DataColumn column in Batch.Columns)
                     {

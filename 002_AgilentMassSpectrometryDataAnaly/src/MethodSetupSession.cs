@@ -225,10 +225,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                     if (methodSampleRow == null)
                         throw new ApplicationCommandException(ExceptionMessages.ErrMsg_MethodSampleNotFound);
 
-                    // The sample is imported before its data file is opened, which records the
-                    // file's folder and attributes in the imported method's sample row.
-                    this.MethodDataSet.ImportFromSample(methodSampleRow.BatchID, methodSampleRow.SampleID);
                     compoundSetup.CreateDataAccessForBatchSample(context.BatchDataSet, methodSampleRow.BatchID, methodSampleRow.SampleID);
+                    this.MethodDataSet.ImportFromSample(methodSampleRow.BatchID, methodSampleRow.SampleID);
                     // Returning here skips the temporary-context round trip below.
                     return;
                 }
