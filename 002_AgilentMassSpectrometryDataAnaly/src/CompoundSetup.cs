@@ -913,7 +913,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 					if (ratio >= 0)
 					{
 						this.methodSetup.MethodDataSet.UpdateQualifierRatio(
-							compoundId, qualifierRow.QualifierID, ratio);
+							qualifierRow.CompoundID, qualifierRow.QualifierID, ratio);
 					}
 				}
             }
@@ -1002,7 +1002,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 					{
 						double avgRatio = ratioSum / ratioCount;
 						this.methodSetup.MethodDataSet.UpdateQualifierRatio(
-							compoundId, qualifierRow.QualifierID, avgRatio);
+							qualifierRow.CompoundID, qualifierRow.QualifierID, avgRatio);
 					}
 				}
             }
