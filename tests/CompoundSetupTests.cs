@@ -29,8 +29,14 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
 
         public void Dispose()
         {
-            ((IDisposable)setup).Dispose();
-            session.EndMethodSetup();
+            try
+            {
+                ((IDisposable)setup).Dispose();
+            }
+            finally
+            {
+                session.EndMethodSetup();
+            }
         }
 
         private void Import()
@@ -70,6 +76,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
             Assert.Equal(0.8, setup.GetQualifierData(A, 0).Chromatogram.XValues[0], 6);
 
             Assert.Throws<ApplicationCommandException>(() => setup.GetCompoundData(9));
+            Assert.Throws<ApplicationCommandException>(() => setup.GetQualifierData(A, 9));
         }
 
         [Fact]
