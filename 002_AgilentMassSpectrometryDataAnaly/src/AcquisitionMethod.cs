@@ -18,14 +18,6 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             compoundMap = new CompoundMap(timeSegments);
         }
 
-        /// <summary>
-        /// The sample folder the method belongs to; null when none.
-        /// </summary>
-        public string AcquisitionPath
-        {
-            get { return acquisitionPath; }
-        }
-
         internal IonPolarity DefaultIonPolarity
         {
             get { return defaultIonPolarity; }

@@ -20,10 +20,5 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
         {
             return formats[category];
         }
-
-        public void SetFormat(NumericColumnCategory category, string format)
-        {
-            formats[category] = format;
-        }
     }
 }
