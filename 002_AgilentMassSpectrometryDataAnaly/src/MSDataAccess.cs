@@ -133,9 +133,20 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             {
                 return chromatogram;
             }
+            // The lowest abundance up to each point and from each point on, in one pass each way.
             double[] y = chromatogram.YValues;
+            double[] lowestBefore = new double[y.Length];
+            double[] lowestAfter = new double[y.Length];
+            for (int i = 0; i < y.Length; i++)
+            {
+                lowestBefore[i] = i == 0 ? y[i] : Math.Min(lowestBefore[i - 1], y[i]);
+            }
+            for (int i = y.Length - 1; i >= 0; i--)
+            {
+                lowestAfter[i] = i == y.Length - 1 ? y[i] : Math.Min(lowestAfter[i + 1], y[i]);
+            }
             return new Chromatogram(chromatogram.XValues,
-                y.Select((v, i) => v - Math.Max(y.Take(i + 1).Min(), y.Skip(i).Min())).ToArray());
+                y.Select((v, i) => v - Math.Max(lowestBefore[i], lowestAfter[i])).ToArray());
         }
 
         public IChromatogram GetChromatogram(double startTime, double endTime, double precursorMz, double[] productMzs,
