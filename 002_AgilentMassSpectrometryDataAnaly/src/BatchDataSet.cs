@@ -113,10 +113,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                 TargetCompoundRow toCompound = TargetCompound.FindByBatchIDSampleIDCompoundID(toRow.BatchID, toRow.SampleID, fromCompound.CompoundID);
                 if (toCompound == null)
                     continue;
-                foreach (CalibrationRow row in toCompound.GetCalibrationRows())
-                {
-                    Calibration.RemoveCalibrationRow(row);
-                }
+                DeleteAllCalibrationRows(toCompound);
                 foreach (CalibrationRow row in fromCompound.GetCalibrationRows())
                 {
                     row.BeginEdit();

@@ -309,14 +309,6 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             return NextID(compoundRow.GetCalibrationRows(), "LevelID");
         }
 
-        public void DeleteAllCalibrationRows(TargetCompoundRow compoundRow)
-        {
-            foreach (CalibrationRow row in compoundRow.GetCalibrationRows())
-            {
-                Calibration.RemoveCalibrationRow(row);
-            }
-        }
-
         /// <summary>
         /// Adds an enabled calibration level with the row id's key.
         /// </summary>

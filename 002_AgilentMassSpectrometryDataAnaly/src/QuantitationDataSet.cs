@@ -104,6 +104,17 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
         }
 
         /// <summary>
+        /// Removes every calibration level of the compound.
+        /// </summary>
+        public void DeleteAllCalibrationRows(TargetCompoundRow compoundRow)
+        {
+            foreach (CalibrationRow row in compoundRow.GetCalibrationRows())
+            {
+                Calibration.RemoveCalibrationRow(row);
+            }
+        }
+
+        /// <summary>
         /// A new row of the table, not yet added, holding the source row's values of the columns
         /// both tables have, then the given column/value pairs.
         /// </summary>
