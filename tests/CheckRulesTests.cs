@@ -28,16 +28,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
         /// </summary>
         private DataRow Check(string relative)
         {
-            CheckResultsDataSet dataSet = new CheckResultsDataSet();
-            DirectoryChecker checker = new DirectoryChecker(m_data.Root, true, true, true, new Dictionary<string, bool>(), null);
-            checker.FileCheckComplete += (sender, e) =>
-            {
-                CheckResultsDataSet.BatchFilesRow row = dataSet.BatchFiles.NewBatchFilesRow();
-                dataSet.BatchFiles.AddBatchFilesRow(row);
-                ((CheckerBase)sender).ApplyResults(row);
-            };
-            checker.Check();
-            return ((CheckResultsDataSet.BatchFilesRow[])dataSet.BatchFiles.Select("FilePath='" + m_data.PathOf(relative) + "'"))[0];
+            return ((CheckResultsDataSet.BatchFilesRow[])TestData.CheckFolder(m_data.Root).Select("FilePath='" + m_data.PathOf(relative) + "'"))[0];
         }
 
         [Theory]

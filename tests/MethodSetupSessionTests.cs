@@ -197,16 +197,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
             string file = m_data.PathOf("Method.batch.xml");
             m_session.MethodDataSet.SaveAs(file);
 
-            CheckResultsDataSet results = new CheckResultsDataSet();
-            DirectoryChecker checker = new DirectoryChecker(m_data.Root, true, true, true, new Dictionary<string, bool>(), null);
-            checker.FileCheckComplete += (sender, e) =>
-            {
-                CheckResultsDataSet.BatchFilesRow row = results.BatchFiles.NewBatchFilesRow();
-                results.BatchFiles.AddBatchFilesRow(row);
-                ((CheckerBase)sender).ApplyResults(row);
-            };
-            checker.Check();
-            CheckResultsDataSet.BatchFilesRow checkedRow = Assert.Single(results.BatchFiles.Rows.Cast<CheckResultsDataSet.BatchFilesRow>());
+            CheckResultsDataSet.BatchFilesRow checkedRow = Assert.Single(TestData.CheckFolder(m_data.Root).Rows.Cast<CheckResultsDataSet.BatchFilesRow>());
             Assert.Equal(new object[] { file, false, true }, new[] { checkedRow["FilePath"], checkedRow["Error"], checkedRow["HashCodeValid"] });
 
             m_session.MethodDataSet.ClearMethod();

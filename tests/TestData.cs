@@ -2,9 +2,11 @@
  * Writes the project's file formats, as a user would by hand, into a temporary folder.
  */
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Security.Cryptography;
 using System.Text;
+using Agilent.MassSpectrometry.DataAnalysis.Quantitative.CheckBatchFiles;
 
 namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
 {
@@ -96,6 +98,23 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
             }
             File.WriteAllText(Path.Combine(folder, "signature.sha256"), signed ? Sha256(Encoding.UTF8.GetBytes(listing.ToString())) : new string('0', 64));
             return folder;
+        }
+
+        /// <summary>
+        /// Checks the folder as the results window does: one row per checked file or folder.
+        /// </summary>
+        public static CheckResultsDataSet.BatchFilesDataTable CheckFolder(string folder)
+        {
+            CheckResultsDataSet dataSet = new CheckResultsDataSet();
+            DirectoryChecker checker = new DirectoryChecker(folder, true, true, true, new Dictionary<string, bool>(), null);
+            checker.FileCheckComplete += (sender, e) =>
+            {
+                CheckResultsDataSet.BatchFilesRow row = dataSet.BatchFiles.NewBatchFilesRow();
+                dataSet.BatchFiles.AddBatchFilesRow(row);
+                ((CheckerBase)sender).ApplyResults(row);
+            };
+            checker.Check();
+            return dataSet.BatchFiles;
         }
 
         public void Dispose()
