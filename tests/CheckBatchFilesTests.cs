@@ -273,22 +273,37 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
             m_data.WriteBatch("Run1.batch.xml");
             OpenResults(m_data.Root);
             RunCheck();
-            int pages = -1;
+            int pages = 0;
+            System.Drawing.Bitmap page = PreviewPage(ref pages);
+            Assert.Equal(1, pages);
+            // The cells' borders are drawn in gray: none without columns to print.
+            int y = Enumerable.Range(0, page.Height).FirstOrDefault(row => page.GetPixel(page.Width / 2, row).ToArgb() == System.Drawing.Color.Gray.ToArgb());
+            Assert.InRange(y, 1, page.Height / 4);
+        }
+
+        /// <summary>
+        /// The first page that Print Preview shows, and the number of its pages.
+        /// </summary>
+        private System.Drawing.Bitmap PreviewPage(ref int count)
+        {
+            System.Drawing.Bitmap page = null;
+            int pages = 0;
             using (Ui.Answer(form =>
             {
                 PrintPreviewDialog dialog = form as PrintPreviewDialog;
                 if (dialog == null) return false;
-                PrintPreviewControl preview = dialog.PrintPreviewControl;
-                object infos = Ui.Field<object>(preview, "page_infos");
+                System.Drawing.Printing.PreviewPageInfo[] infos = Ui.Field<System.Drawing.Printing.PreviewPageInfo[]>(dialog.PrintPreviewControl, "page_infos");
                 if (infos == null) return false;
-                pages = ((Array)infos).Length;
+                pages = infos.Length;
+                page = new System.Drawing.Bitmap(infos[0].Image);
                 form.Close();
                 return true;
             }))
             {
                 Ui.Command(m_form, "PrintPreview");
             }
-            Assert.Equal(1, pages);
+            count = pages;
+            return page;
         }
 
         [Fact]
@@ -297,22 +312,29 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
             m_data.WriteBatch("Run1.batch.xml");
             OpenResults(m_data.Root);
             RunCheck();
-            int before = PrintJobs();
+            string pdfs = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "PDF");
+            int before = Directory.Exists(pdfs) ? Directory.GetFiles(pdfs).Length : 0;
             using (Ui.Answer(form => form.Text == "Print" && Click(form, "OK")))
             {
                 Ui.Command(m_form, "Print");
             }
-            Assert.True(Ui.PumpUntil(() => PrintJobs() == before + 1, 10000));
+            string text = "";
+            Assert.True(Ui.PumpUntil(() => Directory.Exists(pdfs) && Directory.GetFiles(pdfs).Length > before
+                                           && (text = PdfText(new DirectoryInfo(pdfs).GetFiles().OrderBy(file => file.LastWriteTimeUtc).Last().FullName)).Contains("03/04/2026"), 20000), text);
+            // The header row, and the row of Run1.batch.xml: its analysis timestamp above, its path
+            // (cut to the column's width) here.
+            Assert.Contains("File Path", text);
+            Assert.Contains(m_data.Root.Substring(0, 10), text);
         }
 
-        private static int PrintJobs()
+        private static string PdfText(string pdf)
         {
-            System.Diagnostics.ProcessStartInfo info = new System.Diagnostics.ProcessStartInfo("lpstat", "-W all -o") { UseShellExecute = false, RedirectStandardOutput = true };
-            using (System.Diagnostics.Process lpstat = System.Diagnostics.Process.Start(info))
+            System.Diagnostics.ProcessStartInfo info = new System.Diagnostics.ProcessStartInfo("pdftotext", "\"" + pdf + "\" -") { UseShellExecute = false, RedirectStandardOutput = true };
+            using (System.Diagnostics.Process pdftotext = System.Diagnostics.Process.Start(info))
             {
-                string jobs = lpstat.StandardOutput.ReadToEnd();
-                lpstat.WaitForExit();
-                return jobs.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries).Length;
+                string text = pdftotext.StandardOutput.ReadToEnd();
+                pdftotext.WaitForExit();
+                return text;
             }
         }
 
@@ -331,19 +353,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
             {
                 Ui.Command(m_form, "PageSetup");
             }
-            bool landscape = false;
-            using (Ui.Answer(form =>
-            {
-                PrintPreviewDialog dialog = form as PrintPreviewDialog;
-                if (dialog == null) return false;
-                landscape = dialog.Document.DefaultPageSettings.Landscape;
-                form.Close();
-                return true;
-            }))
-            {
-                Ui.Command(m_form, "PrintPreview");
-            }
-            Assert.True(landscape);
+            int pages = 0;
+            System.Drawing.Size page = PreviewPage(ref pages).Size;
+            Assert.True(page.Width > page.Height, page.ToString());
         }
 
         [Fact]

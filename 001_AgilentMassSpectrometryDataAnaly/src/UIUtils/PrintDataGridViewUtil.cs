@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Printing;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils
@@ -40,6 +41,17 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils
             using (PrintDocument document = CreateDocument(grid, title))
             using (PrintPreviewDialog dialog = new PrintPreviewDialog())
             {
+                // Mono's preview draws each page on a sheet of the paper's portrait size: a landscape
+                // page is previewed on the turned sheet.
+                document.QueryPageSettings += delegate(object sender, QueryPageSettingsEventArgs e)
+                {
+                    if (e.PageSettings.Landscape && document.PrintController.IsPreview)
+                    {
+                        PaperSize paper = e.PageSettings.PaperSize;
+                        e.PageSettings.PaperSize = new PaperSize(paper.PaperName, paper.Height, paper.Width);
+                        e.PageSettings.Landscape = false;
+                    }
+                };
                 dialog.Document = document;
                 dialog.ShowDialog(grid.FindForm());
             }
@@ -65,11 +77,14 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils
         /// </summary>
         private static int PrintPage(DataGridView grid, string title, int firstRow, PrintPageEventArgs e)
         {
-            Rectangle bounds = e.MarginBounds;
+            // Mono draws a printer's text in points whatever the page unit is, so the page is drawn in
+            // points (the margins are in hundredths of an inch).
+            e.Graphics.PageUnit = GraphicsUnit.Point;
+            RectangleF bounds = new RectangleF(e.MarginBounds.X * 0.72f, e.MarginBounds.Y * 0.72f,
+                                               e.MarginBounds.Width * 0.72f, e.MarginBounds.Height * 0.72f);
             List<DataGridViewColumn> columns = new List<DataGridViewColumn>();
             float totalWidth = 0;
-            for (DataGridViewColumn column = grid.Columns.GetFirstColumn(DataGridViewElementStates.Visible); column != null;
-                 column = grid.Columns.GetNextColumn(column, DataGridViewElementStates.Visible, DataGridViewElementStates.None))
+            foreach (DataGridViewColumn column in grid.Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).OrderBy(c => c.DisplayIndex))
             {
                 columns.Add(column);
                 totalWidth += column.Width;
@@ -77,7 +92,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils
 
             using (Font titleFont = new Font(grid.Font.FontFamily, grid.Font.Size * 1.5f, FontStyle.Bold))
             using (Font headerFont = new Font(grid.Font, FontStyle.Bold))
-            using (StringFormat format = new StringFormat(StringFormatFlags.LineLimit) { Trimming = StringTrimming.EllipsisCharacter })
+            using (StringFormat format = new StringFormat(StringFormatFlags.NoWrap) { Trimming = StringTrimming.EllipsisCharacter })
             {
                 float y = bounds.Top;
                 e.Graphics.DrawString(title, titleFont, Brushes.Black, bounds.Left, y);
@@ -100,7 +115,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils
             }
         }
 
-        private static float DrawLine(Graphics graphics, List<DataGridViewColumn> columns, float totalWidth, Rectangle bounds,
+        private static float DrawLine(Graphics graphics, List<DataGridViewColumn> columns, float totalWidth, RectangleF bounds,
                                       float y, float lineHeight, Font font, StringFormat format, Func<DataGridViewColumn, string> text)
         {
             float x = bounds.Left;
