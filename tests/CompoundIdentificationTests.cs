@@ -30,6 +30,10 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
                     Compounds(session).Select(c => string.Format("{0} {1:F3} {2} {3}", c.CompoundName, c.RetentionTime, c.MZ,
                         string.Join(" ", c.GetTargetQualifierRows().Select(q => string.Format("{0}:{1:F1}", q.MZ, q.RelativeResponse))))));
                 Assert.Equal("Scan", Compounds(session)[0].ScanType);
+                // Toluene's 91 trace peaks at the component's apex, 2.00, at 10000; the peak ends at 1.87
+                // and 2.13 (51, the first points within the 1 % threshold of zero): height 9949.
+                IChromPeak toluene = session.CompoundSetup.GetCompoundData(0).SelectedPeak;
+                Assert.Equal(new[] { 2.0, 9949 }, new[] { toluene.CenterX, toluene.Height }.Select(v => Math.Round(v, 6)));
                 // 16 ions in the sample: one start with the total, a step for each ion, one end.
                 Assert.Equal(new[] { "DeconvolutionStart 16" }.Concat(Enumerable.Range(0, 16).Select(i => "DeconvolutionStep " + i)).Concat(new[] { "DeconvolutionEnd" }),
                     events.Select(e => e.Split(':')[0]));

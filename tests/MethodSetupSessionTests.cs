@@ -123,19 +123,23 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
         [Fact]
         public void ImportMethodFromAcquisition_MergesSameNamedCompounds_AndSeparatesIsomers()
         {
-            // A: 150.1>91 peak at 1.0 (height 1000), 65 at 40 %; 300>200 peaks at 1.5 (1000) and 1.85 (600), 150 at 50 %.
+            // A: 150.1>91 peak at 1.0 (height 1000), 65 at 40 %; 300>200 peaks at 1.5 (1000) and 1.85 (600), 150 at 1.5 (500, 50 %) and 1.85 (150, 25 %).
             StringBuilder scans = new StringBuilder("segment 0.3 3\n");
             for (int i = 6; i <= 60; i++)
             {
                 double t = i * 0.05;
-                double a = Triangle(t, 1.0, 1000), x = Triangle(t, 1.5, 1000) + Triangle(t, 1.85, 600);
-                scans.AppendFormat(CultureInfo.InvariantCulture, "{0} MultipleReaction + 150.1 91:{1} 65:{2}\n{0} MultipleReaction + 300 200:{3} 150:{4}\n", t, a, 0.4 * a, x, 0.5 * x);
+                double a = Triangle(t, 1.0, 1000);
+                scans.AppendFormat(CultureInfo.InvariantCulture, "{0} MultipleReaction + 150.1 91:{1} 65:{2}\n{0} MultipleReaction + 300 200:{3} 150:{4}\n",
+                    t, a, 0.4 * a, Triangle(t, 1.5, 1000) + Triangle(t, 1.85, 600), Triangle(t, 1.5, 500) + Triangle(t, 1.85, 150));
             }
             File.WriteAllText(m_data.PathOf("Isomers.d/AcqData/scans.txt"), scans.ToString());
             WriteAcquisitionMethod("Isomers.d", Compound("A", 150.1, 1, 91) + Compound("A", 150.1, 1, 65) + Compound("X", 300, 1, 200, 150) + Compound("Y", 300, 1, 200, 150));
 
             m_session.ImportMethodFromAcquisition(m_data.PathOf("Isomers.d"));
-            Assert.Equal("A 1.00 1 150.1>91 65:40\nX 1.50 1 300>200 150:50\nY 1.85 1 300>200 150:50", Describe());
+            Assert.Equal("A 1.00 1 150.1>91 65:40\nX 1.50 1 300>200 150:50\nY 1.85 1 300>200 150:25", Describe());
+            Assert.Equal("0:A 2:X 3:Y", string.Join(" ", m_session.MethodDataSet.TargetCompound.Select("", "CompoundID").Cast<QuantitationDataSet.TargetCompoundRow>().Select(c => c.CompoundID + ":" + c.CompoundName)));
+            IChromPeak y = m_session.CompoundSetup.GetCompoundData(3).SelectedPeak;
+            Assert.Equal(new[] { 1.85, 600 }, new[] { y.CenterX, y.Height }.Select(v => Math.Round(v, 6)));
         }
 
         private static double Triangle(double t, double apex, double height)

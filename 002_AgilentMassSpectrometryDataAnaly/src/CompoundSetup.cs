@@ -2719,9 +2719,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 			 IChromPeakList peakList, QuantitationDataSet.TargetCompoundRow compoundRow)
 		{
 			// The configured default criterion applies unless the row sets both its own criterion
-			// and an RT. LargestPeak and AutoSelectRT take the largest peak, RT and Offset the one
-			// nearest the stored RT; any other value throws ArgumentException, as does an
-			// unparsable row value through Enum.Parse.
+			// and an RT. LargestPeak and AutoSelectRT take the largest peak; RT, Offset, TimeAndHeight
+			// and Manual the one nearest the stored RT. An unparsable row value throws through
+			// Enum.Parse.
 			IChromPeak peak = null;
 
 			PeakSelectionCriterion peakSelectionCriterion =
@@ -2741,6 +2741,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 
 				case PeakSelectionCriterion.RT:
 				case PeakSelectionCriterion.Offset:
+				case PeakSelectionCriterion.TimeAndHeight:
+				case PeakSelectionCriterion.Manual:
 					peak = FindNearestPeak(peakList, compoundRow);
 					break;
 
