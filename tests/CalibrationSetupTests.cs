@@ -226,9 +226,18 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
         {
             Func<string[]> randomTempFiles = () => Directory.GetFiles(Path.GetTempPath()).Where(path => Regex.IsMatch(Path.GetFileName(path), "^[a-z0-9]{8}\\.[a-z0-9]{3}$")).ToArray();
             string[] tempFiles = randomTempFiles();
+            CompoundData before = m_session.CompoundSetup.GetCompoundData(0);
+            m_session.CompoundSetup.GetCompoundData(1);
             m_session.PrepareToImportMethodFromFile();
             m_session.ImportMethodFromBatchFile(BatchFolder, "Cal");
             Assert.Equal("A", CompoundNames());
+            // B's data went with B; A's is read anew from the sample (91 peak at 1.00, 1000 high) once
+            // the imported row has its defaults.
+            Assert.Throws<ApplicationCommandException>(() => m_session.CompoundSetup.GetCompoundData(1));
+            m_session.MethodDataSet.NormalizeMethod();
+            CompoundData after = m_session.CompoundSetup.GetCompoundData(0);
+            Assert.NotSame(before, after);
+            Assert.Equal(new[] { 1.0, 1000 }, new[] { after.SelectedPeak.CenterX, after.SelectedPeak.Height }.Select(v => Math.Round(v, 6)));
             Assert.Equal("Low=5 High=50", Levels(0));
             Assert.Equal(SamplePath, Path.GetFullPath(m_session.AcquisitionSamplePath));
             Assert.Equal("ThreeCompounds.d in " + DataFolder + ", LC", MethodSample());

@@ -135,6 +135,10 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
             File.WriteAllText(m_data.PathOf("Isomers.d/AcqData/scans.txt"), scans.ToString());
             WriteAcquisitionMethod("Isomers.d", Compound("A", 150.1, 1, 91) + Compound("A", 150.1, 1, 65) + Compound("X", 300, 1, 200, 150) + Compound("Y", 300, 1, 200, 150));
 
+            // With compound data read before, the merge of the two A copies rows while the column handlers are connected.
+            m_session.ImportMethodFromAcquisition(ThreeCompounds);
+            m_session.CompoundSetup.GetCompoundData(0);
+            m_session.MethodDataSet.ClearMethod();
             m_session.ImportMethodFromAcquisition(m_data.PathOf("Isomers.d"));
             Assert.Equal("A 1.00 1 150.1>91 65:40\nX 1.50 1 300>200 150:50\nY 1.85 1 300>200 150:25", Describe());
             Assert.Equal("0:A 2:X 3:Y", string.Join(" ", m_session.MethodDataSet.TargetCompound.Select("", "CompoundID").Cast<QuantitationDataSet.TargetCompoundRow>().Select(c => c.CompoundID + ":" + c.CompoundName)));

@@ -116,23 +116,34 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 
         /// <summary>
         /// A new row of the table, not yet added, holding the source row's values of the columns
-        /// both tables have, then the given column/value pairs.
+        /// both tables have, then the given column/value pairs. It is filled with column events
+        /// off, since a handler would read its key before the pairs set it.
         /// </summary>
         internal static T NewCopy<T>(DataTable table, DataRow source, params object[] columnValues) where T : DataRow
         {
-            T row = (T)table.NewRow();
-            foreach (DataColumn column in table.Columns)
+            QuantitationDataSet dataSet = (QuantitationDataSet)table.DataSet;
+            bool eventsDisabled = dataSet.ColumnEventsDisabled;
+            dataSet.ColumnEventsDisabled = true;
+            try
             {
-                if (source.Table.Columns.Contains(column.ColumnName))
+                T row = (T)table.NewRow();
+                foreach (DataColumn column in table.Columns)
                 {
-                    row[column] = source[column.ColumnName];
+                    if (source.Table.Columns.Contains(column.ColumnName))
+                    {
+                        row[column] = source[column.ColumnName];
+                    }
                 }
+                for (int i = 0; i < columnValues.Length; i += 2)
+                {
+                    row[(string)columnValues[i]] = columnValues[i + 1];
+                }
+                return row;
             }
-            for (int i = 0; i < columnValues.Length; i += 2)
+            finally
             {
-                row[(string)columnValues[i]] = columnValues[i + 1];
+                dataSet.ColumnEventsDisabled = eventsDisabled;
             }
-            return row;
         }
 
         /// <summary>
