@@ -16,6 +16,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
     public class MethodSetupSessionTests : IDisposable
     {
         private static readonly string ThreeCompounds = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../data/ThreeCompounds.d"));
+        private static readonly string Sim = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../data/Sim.d"));
         private readonly TestData m_data = new TestData();
         private readonly AppCommandContext m_context = new AppCommandContext();
         private readonly MethodSetupSession m_session;
@@ -71,11 +72,12 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
         }
 
         /// <summary>
-        /// Imports ThreeCompounds.d and gives each compound the calibration levels of a dilution from 100, as a host does.
+        /// Imports the sample (ThreeCompounds.d when none) and gives each compound the calibration levels of a dilution
+        /// from 100, as a host does.
         /// </summary>
-        private void ImportWithLevels()
+        private void ImportWithLevels(string sample = null)
         {
-            m_session.ImportMethodFromAcquisition(ThreeCompounds);
+            m_session.ImportMethodFromAcquisition(sample ?? ThreeCompounds);
             foreach (QuantitationDataSet.TargetCompoundRow compound in m_session.MethodDataSet.TargetCompound.Select())
             {
                 compound["DilutionPattern"] = m_session.CalibrationSetup.GetPredefinedDilutionPatterns()[0];
@@ -114,10 +116,18 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
         }
 
         [Fact]
-        public void ImportMethodFromAcquisition_WithoutAcquisitionMethod_FallsBackToTheMrmScans()
+        public void ImportMethodFromAcquisition_WithoutAcquisitionMethod_FallsBackToTheMrmOrSimScans()
         {
             m_session.ImportMethodFromAcquisition(CopySample("NoMethod.d", null));
             Assert.StartsWith("Compound_1 1.00 1 150.1>91 65:40\nCompound_2 2.00 1 200.2>152.1 110:25\nCompound_3 4.50 2 250.3>180.1 120:", Describe());
+
+            // Sim.d: 128 peaks at 1.0 in segment 1, 154 at 3.0 in segment 2. Each ion is its own selected
+            // ion, and importing the sample again adds neither twice.
+            m_session.MethodDataSet.ClearMethod();
+            m_session.ImportMethodFromAcquisition(Sim);
+            ImportWithLevels(Sim);
+            Assert.Equal("Compound_1 1.00 1 128>128\nCompound_2 3.00 2 154>154", Describe());
+            Assert.Equal("", Errors(m_session.ValidateMethodSetup()));
         }
 
         [Fact]

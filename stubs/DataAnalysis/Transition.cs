@@ -17,10 +17,10 @@ namespace Agilent.MassSpectrometry.DataAnalysis
         }
 
         /// <summary>
-        /// A SIM ion: scan type SelectedIon, precursor m/z 0, product m/z = the ion.
+        /// A SIM ion: scan type SelectedIon, precursor and product m/z = the ion (its own selected ion).
         /// </summary>
         public Transition(IonPolarity polarity, double mz)
-            : this(MSScanType.SelectedIon, polarity, 0, mz)
+            : this(MSScanType.SelectedIon, polarity, mz, mz)
         {
         }
 
