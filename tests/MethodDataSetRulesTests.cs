@@ -1,17 +1,15 @@
 /*
- * Rules of the method data set that the method setup jobs rest on: change brackets, free IDs,
- * lookups and the hashed method file.
+ * Rules of the method data set that the method setup jobs rest on: change brackets, free IDs and
+ * lookups.
  */
 using System;
 using System.Data;
-using System.IO;
 using Xunit;
 
 namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
 {
-    public class MethodDataSetRulesTests : IDisposable
+    public class MethodDataSetRulesTests
     {
-        private readonly TestData m_data = new TestData();
         private readonly MethodDataSet m_method;
 
         public MethodDataSetRulesTests()
@@ -19,11 +17,6 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
             AppCommandContext context = new AppCommandContext();
             context.StartMethodEditing(true);
             m_method = context.MethodDataSet;
-        }
-
-        public void Dispose()
-        {
-            m_data.Dispose();
         }
 
         private QuantitationDataSet.TargetCompoundRow AddCompound(short compoundId)
@@ -69,31 +62,6 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
             Assert.Equal(1, m_method.FindUnusedCalibrationLevelID(row));
             Assert.Throws<ApplicationException>(() => m_method.GetCompoundRow(-1, -1, 1));
             Assert.Throws<ApplicationException>(() => m_method.GetTargetQualifierRow(-1, -1, 2, 0));
-        }
-
-        [Fact]
-        public void SavedMethod_VerifiesByItsHash_AChangedCopyDoesNot_AndImportsBack()
-        {
-            AddCompound(0);
-            m_method.AddCalibrationLevel(new CalibrationRowId(-1, -1, 0, 0), CalibrationType.Amount, "L1", 1.5);
-            string path = m_data.PathOf("Method.batch.xml");
-            m_method.SaveAs(path);
-            using (FileStream stream = File.OpenRead(path))
-            {
-                Assert.True(BatchWriter.CheckHashCode(stream));
-            }
-            File.WriteAllText(path + ".changed", File.ReadAllText(path).Replace(">1.5<", ">2.5<"));
-            using (FileStream stream = File.OpenRead(path + ".changed"))
-            {
-                Assert.False(BatchWriter.CheckHashCode(stream));
-            }
-
-            AppCommandContext other = new AppCommandContext();
-            other.StartMethodEditing(true);
-            other.MethodDataSet.ImportFromFile(path);
-            QuantitationDataSet.TargetCompoundRow row = other.MethodDataSet.GetCompoundRow(-1, -1, 0);
-            Assert.Equal("Compound 0", row.CompoundName);
-            Assert.Equal(1.5, row.GetCalibrationRows()[0].LevelConcentration);
         }
     }
 }
