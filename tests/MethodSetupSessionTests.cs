@@ -16,6 +16,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
     public class MethodSetupSessionTests : IDisposable
     {
         private static readonly string ThreeCompounds = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../data/ThreeCompounds.d"));
+        private static readonly string Sim = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../data/Sim.d"));
         private readonly TestData m_data = new TestData();
         private readonly AppCommandContext m_context = new AppCommandContext();
         private readonly MethodSetupSession m_session;
@@ -71,11 +72,12 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
         }
 
         /// <summary>
-        /// Imports ThreeCompounds.d and gives each compound the calibration levels of a dilution from 100, as a host does.
+        /// Imports the sample (ThreeCompounds.d when none) and gives each compound the calibration levels of a dilution
+        /// from 100, as a host does.
         /// </summary>
-        private void ImportWithLevels()
+        private void ImportWithLevels(string sample = null)
         {
-            m_session.ImportMethodFromAcquisition(ThreeCompounds);
+            m_session.ImportMethodFromAcquisition(sample ?? ThreeCompounds);
             foreach (QuantitationDataSet.TargetCompoundRow compound in m_session.MethodDataSet.TargetCompound.Select())
             {
                 compound["DilutionPattern"] = m_session.CalibrationSetup.GetPredefinedDilutionPatterns()[0];
@@ -114,28 +116,44 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
         }
 
         [Fact]
-        public void ImportMethodFromAcquisition_WithoutAcquisitionMethod_FallsBackToTheMrmScans()
+        public void ImportMethodFromAcquisition_WithoutAcquisitionMethod_FallsBackToTheMrmOrSimScans()
         {
             m_session.ImportMethodFromAcquisition(CopySample("NoMethod.d", null));
             Assert.StartsWith("Compound_1 1.00 1 150.1>91 65:40\nCompound_2 2.00 1 200.2>152.1 110:25\nCompound_3 4.50 2 250.3>180.1 120:", Describe());
+
+            // Sim.d: 128 peaks at 1.0 in segment 1, 154 at 3.0 in segment 2. Each ion is its own selected
+            // ion, and importing the sample again adds neither twice.
+            m_session.MethodDataSet.ClearMethod();
+            m_session.ImportMethodFromAcquisition(Sim);
+            ImportWithLevels(Sim);
+            Assert.Equal("Compound_1 1.00 1 128>128\nCompound_2 3.00 2 154>154", Describe());
+            Assert.Equal("", Errors(m_session.ValidateMethodSetup()));
         }
 
         [Fact]
         public void ImportMethodFromAcquisition_MergesSameNamedCompounds_AndSeparatesIsomers()
         {
-            // A: 150.1>91 peak at 1.0 (height 1000), 65 at 40 %; 300>200 peaks at 1.5 (1000) and 1.85 (600), 150 at 50 %.
+            // A: 150.1>91 peak at 1.0 (height 1000), 65 at 40 %; 300>200 peaks at 1.5 (1000) and 1.85 (600), 150 at 1.5 (500, 50 %) and 1.85 (150, 25 %).
             StringBuilder scans = new StringBuilder("segment 0.3 3\n");
             for (int i = 6; i <= 60; i++)
             {
                 double t = i * 0.05;
-                double a = Triangle(t, 1.0, 1000), x = Triangle(t, 1.5, 1000) + Triangle(t, 1.85, 600);
-                scans.AppendFormat(CultureInfo.InvariantCulture, "{0} MultipleReaction + 150.1 91:{1} 65:{2}\n{0} MultipleReaction + 300 200:{3} 150:{4}\n", t, a, 0.4 * a, x, 0.5 * x);
+                double a = Triangle(t, 1.0, 1000);
+                scans.AppendFormat(CultureInfo.InvariantCulture, "{0} MultipleReaction + 150.1 91:{1} 65:{2}\n{0} MultipleReaction + 300 200:{3} 150:{4}\n",
+                    t, a, 0.4 * a, Triangle(t, 1.5, 1000) + Triangle(t, 1.85, 600), Triangle(t, 1.5, 500) + Triangle(t, 1.85, 150));
             }
             File.WriteAllText(m_data.PathOf("Isomers.d/AcqData/scans.txt"), scans.ToString());
             WriteAcquisitionMethod("Isomers.d", Compound("A", 150.1, 1, 91) + Compound("A", 150.1, 1, 65) + Compound("X", 300, 1, 200, 150) + Compound("Y", 300, 1, 200, 150));
 
+            // With compound data read before, the merge of the two A copies rows while the column handlers are connected.
+            m_session.ImportMethodFromAcquisition(ThreeCompounds);
+            m_session.CompoundSetup.GetCompoundData(0);
+            m_session.MethodDataSet.ClearMethod();
             m_session.ImportMethodFromAcquisition(m_data.PathOf("Isomers.d"));
-            Assert.Equal("A 1.00 1 150.1>91 65:40\nX 1.50 1 300>200 150:50\nY 1.85 1 300>200 150:50", Describe());
+            Assert.Equal("A 1.00 1 150.1>91 65:40\nX 1.50 1 300>200 150:50\nY 1.85 1 300>200 150:25", Describe());
+            Assert.Equal("0:A 2:X 3:Y", string.Join(" ", m_session.MethodDataSet.TargetCompound.Select("", "CompoundID").Cast<QuantitationDataSet.TargetCompoundRow>().Select(c => c.CompoundID + ":" + c.CompoundName)));
+            IChromPeak y = m_session.CompoundSetup.GetCompoundData(3).SelectedPeak;
+            Assert.Equal(new[] { 1.85, 600 }, new[] { y.CenterX, y.Height }.Select(v => Math.Round(v, 6)));
         }
 
         private static double Triangle(double t, double apex, double height)
