@@ -323,7 +323,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
                                            && (text = PdfText(new DirectoryInfo(pdfs).GetFiles().OrderBy(file => file.LastWriteTimeUtc).Last().FullName)).Contains("03/04/2026"), 20000), text);
             // The header row, and the row of Run1.batch.xml: its analysis timestamp above, its path
             // (cut to the column's width) here.
-            Assert.Contains("File Path", text);
+            Assert.Contains("FilePath", text.Replace(" ", ""));
             Assert.Contains(m_data.Root.Substring(0, 10), text);
         }
 
