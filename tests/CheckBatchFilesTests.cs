@@ -279,6 +279,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
             // The cells' borders are drawn in gray: none without columns to print.
             int y = Enumerable.Range(0, page.Height).FirstOrDefault(row => page.GetPixel(page.Width / 2, row).ToArgb() == System.Drawing.Color.Gray.ToArgb());
             Assert.InRange(y, 1, page.Height / 4);
+            // The header's text inside them, in black.
+            Assert.Contains(Enumerable.Range(y, 20).SelectMany(row => Enumerable.Range(0, page.Width).Select(x => page.GetPixel(x, row))), pixel => pixel.R < 100);
         }
 
         /// <summary>
@@ -312,6 +314,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
             m_data.WriteBatch("Run1.batch.xml");
             OpenResults(m_data.Root);
             RunCheck();
+            // The File Path column fitted to the path, as a double click on its divider does.
+            Ui.Field<DataGridView>(m_form, "m_dataGridView").AutoResizeColumn(1);
             string pdfs = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "PDF");
             int before = Directory.Exists(pdfs) ? Directory.GetFiles(pdfs).Length : 0;
             using (Ui.Answer(form => form.Text == "Print" && Click(form, "OK")))
@@ -321,10 +325,11 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
             string text = "";
             Assert.True(Ui.PumpUntil(() => Directory.Exists(pdfs) && Directory.GetFiles(pdfs).Length > before
                                            && (text = PdfText(new DirectoryInfo(pdfs).GetFiles().OrderBy(file => file.LastWriteTimeUtc).Last().FullName)).Contains("03/04/2026"), 20000), text);
-            // The header row, and the row of Run1.batch.xml: its analysis timestamp above, its path
-            // (cut to the column's width) here.
+            // The header row, and the row of Run1.batch.xml: its analysis timestamp above, its whole
+            // path (over 50 characters) here. pdftotext reads the font's "ff" ligature as one unknown
+            // character.
             Assert.Contains("FilePath", text.Replace(" ", ""));
-            Assert.Contains(m_data.Root.Substring(0, 10), text);
+            Assert.Matches(System.Text.RegularExpressions.Regex.Escape(Path.Combine(m_data.Root, "Run1.batch.xml")).Replace("ff", "."), text.Replace(" ", ""));
         }
 
         private static string PdfText(string pdf)

@@ -1,6 +1,8 @@
 /*
  * Prints a grid's rows as a table under a title, with the shared page settings: the visible columns
  * share the page width in proportion to their widths, and the header row repeats on every page.
+ * Where the grid is wider than the page, the table's text and rows shrink with its columns, so each
+ * cell holds what the grid shows.
  */
 using System;
 using System.Collections.Generic;
@@ -67,7 +69,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils
             document.BeginPrint += delegate { nextRow = 0; };
             document.PrintPage += delegate(object sender, PrintPageEventArgs e)
             {
-                nextRow = PrintPage(grid, title, nextRow, e);
+                nextRow = PrintPage(grid, title, nextRow, document.PrintController.IsPreview, e);
             };
             return document;
         }
@@ -75,13 +77,19 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils
         /// <summary>
         /// Draws the rows from firstRow on that fit the page and returns the next row to print.
         /// </summary>
-        private static int PrintPage(DataGridView grid, string title, int firstRow, PrintPageEventArgs e)
+        private static int PrintPage(DataGridView grid, string title, int firstRow, bool preview, PrintPageEventArgs e)
         {
-            // Mono draws a printer's text in points whatever the page unit is, so the page is drawn in
-            // points (the margins are in hundredths of an inch).
-            e.Graphics.PageUnit = GraphicsUnit.Point;
-            RectangleF bounds = new RectangleF(e.MarginBounds.X * 0.72f, e.MarginBounds.Y * 0.72f,
-                                               e.MarginBounds.Width * 0.72f, e.MarginBounds.Height * 0.72f);
+            // Mono draws text in the device's units whatever the page unit is, as large as the screen's
+            // pixels: a printer's points, the preview's pixels (hundredths of an inch, as the margins).
+            // So the page is drawn in those units.
+            float unit = 1;
+            if (!preview)
+            {
+                e.Graphics.PageUnit = GraphicsUnit.Point;
+                unit = 0.72f;
+            }
+            RectangleF bounds = new RectangleF(e.MarginBounds.X * unit, e.MarginBounds.Y * unit,
+                                               e.MarginBounds.Width * unit, e.MarginBounds.Height * unit);
             List<DataGridViewColumn> columns = new List<DataGridViewColumn>();
             float totalWidth = 0;
             foreach (DataGridViewColumn column in grid.Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).OrderBy(c => c.DisplayIndex))
@@ -89,16 +97,19 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils
                 columns.Add(column);
                 totalWidth += column.Width;
             }
+            // The text shrinks with the columns, by the page's width over the grid's in pixels.
+            float scale = Math.Min(1, bounds.Width / totalWidth);
 
             using (Font titleFont = new Font(grid.Font.FontFamily, grid.Font.Size * 1.5f, FontStyle.Bold))
-            using (Font headerFont = new Font(grid.Font, FontStyle.Bold))
+            using (Font font = new Font(grid.Font.FontFamily, grid.Font.SizeInPoints * scale, grid.Font.Style))
+            using (Font headerFont = new Font(font, FontStyle.Bold))
             using (StringFormat format = new StringFormat(StringFormatFlags.NoWrap) { Trimming = StringTrimming.EllipsisCharacter })
             {
                 float y = bounds.Top;
                 e.Graphics.DrawString(title, titleFont, Brushes.Black, bounds.Left, y);
                 y += titleFont.GetHeight(e.Graphics) * 1.5f;
 
-                float lineHeight = grid.Font.GetHeight(e.Graphics) + 4;
+                float lineHeight = font.GetHeight() + 4 * scale;
                 y = DrawLine(e.Graphics, columns, totalWidth, bounds, y, lineHeight, headerFont, format,
                              column => column.HeaderText);
 
@@ -106,7 +117,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils
                 while (row < grid.Rows.Count && y + lineHeight <= bounds.Bottom)
                 {
                     DataGridViewRow gridRow = grid.Rows[row];
-                    y = DrawLine(e.Graphics, columns, totalWidth, bounds, y, lineHeight, grid.Font, format,
+                    y = DrawLine(e.Graphics, columns, totalWidth, bounds, y, lineHeight, font, format,
                                  column => Convert.ToString(gridRow.Cells[column.Index].FormattedValue));
                     row++;
                 }
@@ -123,8 +134,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils
             {
                 float width = bounds.Width * column.Width / totalWidth;
                 RectangleF cell = new RectangleF(x, y, width, lineHeight);
+                float padding = (lineHeight - font.GetHeight()) / 2;
                 graphics.DrawRectangle(Pens.Gray, cell.X, cell.Y, cell.Width, cell.Height);
-                graphics.DrawString(text(column), font, Brushes.Black, RectangleF.Inflate(cell, -2, -2), format);
+                graphics.DrawString(text(column), font, Brushes.Black, RectangleF.Inflate(cell, -padding, -padding), format);
                 x += width;
             }
             return y + lineHeight;
