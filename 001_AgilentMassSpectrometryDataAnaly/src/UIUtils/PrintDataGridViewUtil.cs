@@ -79,9 +79,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils
         /// </summary>
         private static int PrintPage(DataGridView grid, string title, int firstRow, bool preview, PrintPageEventArgs e)
         {
-            // Mono draws text in the device's units whatever the page unit is, as large as the screen's
-            // pixels: a printer's points, the preview's pixels (hundredths of an inch, as the margins).
-            // So the page is drawn in those units.
+            // Mono draws text in the device's units whatever the page unit is (a printer's points, the
+            // preview's pixels: hundredths of an inch, as the margins), as many as the text has pixels
+            // on the screen. So the page is drawn in the device's units, a line as high as on the screen.
             float unit = 1;
             if (!preview)
             {
@@ -97,7 +97,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils
                 columns.Add(column);
                 totalWidth += column.Width;
             }
-            // The text shrinks with the columns, by the page's width over the grid's in pixels.
+            // The text shrinks with the columns: by the page's width over the grid's, both in those units.
             float scale = Math.Min(1, bounds.Width / totalWidth);
 
             using (Font titleFont = new Font(grid.Font.FontFamily, grid.Font.Size * 1.5f, FontStyle.Bold))
