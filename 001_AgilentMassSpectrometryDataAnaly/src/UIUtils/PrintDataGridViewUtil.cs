@@ -130,11 +130,11 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils
                                       float y, float lineHeight, Font font, StringFormat format, Func<DataGridViewColumn, string> text)
         {
             float x = bounds.Left;
+            float padding = (lineHeight - font.GetHeight()) / 2;
             foreach (DataGridViewColumn column in columns)
             {
                 float width = bounds.Width * column.Width / totalWidth;
                 RectangleF cell = new RectangleF(x, y, width, lineHeight);
-                float padding = (lineHeight - font.GetHeight()) / 2;
                 graphics.DrawRectangle(Pens.Gray, cell.X, cell.Y, cell.Width, cell.Height);
                 graphics.DrawString(text(column), font, Brushes.Black, RectangleF.Inflate(cell, -padding, -padding), format);
                 x += width;
