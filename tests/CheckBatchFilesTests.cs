@@ -273,8 +273,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
             m_data.WriteBatch("Run1.batch.xml");
             OpenResults(m_data.Root);
             RunCheck();
-            int pages = 0;
-            System.Drawing.Bitmap page = PreviewPage(ref pages);
+            System.Drawing.Bitmap page = PreviewPage(out int pages);
             Assert.Equal(1, pages);
             // The cells' borders are drawn in gray: none without columns to print.
             int y = Enumerable.Range(0, page.Height).FirstOrDefault(row => page.GetPixel(page.Width / 2, row).ToArgb() == System.Drawing.Color.Gray.ToArgb());
@@ -286,7 +285,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
         /// <summary>
         /// The first page that Print Preview shows, and the number of its pages.
         /// </summary>
-        private System.Drawing.Bitmap PreviewPage(ref int count)
+        private System.Drawing.Bitmap PreviewPage(out int count)
         {
             System.Drawing.Bitmap page = null;
             int pages = 0;
@@ -358,8 +357,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
             {
                 Ui.Command(m_form, "PageSetup");
             }
-            int pages = 0;
-            System.Drawing.Size page = PreviewPage(ref pages).Size;
+            System.Drawing.Size page = PreviewPage(out _).Size;
             Assert.True(page.Width > page.Height, page.ToString());
         }
 
