@@ -97,6 +97,20 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
         }
 
         [Fact]
+        public void AnXmlFormatterNotToClose_EndsItsDocumentAndLeavesTheWriterOpen()
+        {
+            m_data.WriteBatch("Run.batch.xml");
+            StringWriter writer = new StringWriter();
+            using (XmlFormatter formatter = new XmlFormatter(writer, false))
+            {
+                formatter.WriteFileCheck((CheckResultsDataSet.BatchFilesRow)TestData.CheckFolder(m_data.Root).Rows[0]);
+            }
+            writer.Write("<!-- more -->");
+            Assert.Contains("<FilePath>" + m_data.PathOf("Run.batch.xml") + "</FilePath>", writer.ToString());
+            Assert.EndsWith("</BatchFile></CheckBatchFiles><!-- more -->", writer.ToString());
+        }
+
+        [Fact]
         public void AnUnhandledErrorOnTheUIThread_IsShownWithTheErrorReportWritten()
         {
             string shown = null;

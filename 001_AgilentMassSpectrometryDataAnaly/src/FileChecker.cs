@@ -415,8 +415,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.CheckBatchFiles {
     }
 
     /// <summary>
-    /// A missing or empty attribute is a field error. ArgumentException is recorded on the field,
-    /// and other exceptions are rethrown to Check, which stores them on the results.
+    /// A missing or empty attribute is a field error. ArgumentException and FormatException (text
+    /// that is not a date) are recorded on the field, and other exceptions are rethrown to Check,
+    /// which stores them on the results.
     /// </summary>
     private void CheckAnalysisTimeStampXml(XmlReader reader) {
       try {
@@ -432,6 +433,10 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.CheckBatchFiles {
         SetValue("AnalysisTimestamp", timestamp);
 
       } catch (ArgumentException ex) {
+        Trace.WriteLineIf(TraceSwitches.TraceError, ex, CatError);
+        SetError("AnalysisTimestamp", ex.Message);
+
+      } catch (FormatException ex) {
         Trace.WriteLineIf(TraceSwitches.TraceError, ex, CatError);
         SetError("AnalysisTimestamp", ex.Message);
 

@@ -517,16 +517,24 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.CheckBatchFiles
                     // If selected file type is known.
                     if (null != formatter)
                     {
-                        for (int jRow = 0; jRow < m_dataset.BatchFiles.Rows.Count; jRow++)
+                        try
                         {
-                            CheckResultsDataSet.BatchFilesRow row
-                                = (CheckResultsDataSet.BatchFilesRow)m_dataset.BatchFiles.Rows[jRow];
+                            for (int jRow = 0; jRow < m_dataset.BatchFiles.Rows.Count; jRow++)
+                            {
+                                CheckResultsDataSet.BatchFilesRow row
+                                    = (CheckResultsDataSet.BatchFilesRow)m_dataset.BatchFiles.Rows[jRow];
 
-                            formatter.WriteFileCheck(row);
+                                formatter.WriteFileCheck(row);
+                            }
+                            // Disposing the formatter ends the output. It is only reached when one of
+                            // the three filter entries was chosen.
+                            formatter.Dispose();
                         }
-                        // Disposing the formatter ends the output. It is only reached when one of
-                        // the three filter entries was chosen.
-                        formatter.Dispose();
+                        finally
+                        {
+                            // The file is closed also when a row could not be written.
+                            streamWriter.Dispose();
+                        }
                     }
                 }
             }

@@ -31,11 +31,13 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.CheckBatchFiles {
           m_xmlWriter.WriteEndElement();
           m_xmlWriter.WriteEndDocument();
           m_xmlWriter.Flush();
+          // Closing the XML writer closes the writer under it too, so it is closed only when
+          // asked to; else the caller's writer stays open.
           if (m_closeOnDispose) {
             Writer.Flush();
             Writer.Dispose();
+            m_xmlWriter.Close();
           }
-          m_xmlWriter.Close();
           m_xmlWriter = null;
         }
       } finally {
