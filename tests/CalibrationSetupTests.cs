@@ -87,6 +87,25 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
             return m_context.BatchDataSet.OpenBatchTable(BatchFolder, name, true);
         }
 
+        /// <summary>
+        /// Runs the action with a German display language over the number formats of en-US.
+        /// </summary>
+        private static void WithGermanDisplayLanguage(Action action)
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture, uiCulture = CultureInfo.CurrentUICulture;
+            CultureInfo.CurrentCulture = new CultureInfo("en-US");
+            CultureInfo.CurrentUICulture = new CultureInfo("de-DE");
+            try
+            {
+                action();
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+                CultureInfo.CurrentUICulture = uiCulture;
+            }
+        }
+
         [Fact]
         public void CreateCalibrationLevels_FollowTheDilutionPatternFromTheHighest_LeaveIstdsAlone_AndRejectABadPattern()
         {
@@ -101,6 +120,11 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
             Compound(1).ISTDFlag = true;
             Setup.CreateCalibrationLevels(1, 4, "X");
             Assert.Equal("L0001=50 L0002=100", Levels(1));
+
+            // A decimal factor is read in the number format, whatever the display language.
+            SetDilution(2, "1:2.5", 100);
+            WithGermanDisplayLanguage(() => Setup.CreateCalibrationLevels(2, 3, "L"));
+            Assert.Equal("L0001=16 L0002=40 L0003=100", Levels(2));
 
             SetDilution(2, "2:5", 100);
             ApplicationCommandException e = Assert.Throws<ApplicationCommandException>(() => Setup.CreateCalibrationLevels(2));
@@ -135,6 +159,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
             Assert.Equal("1=1 2=5 3=10", Levels(0));
             Assert.Equal("", Levels(1));
             Assert.Equal("1=2 2=4 3=8", Levels(2));
+            WithGermanDisplayLanguage(() => Assert.Null(ReadLevelsError("C,ng/ml,x,2.5,4,8")));
+            Assert.Equal("1=2.5 2=4 3=8", Levels(2));
 
             Assert.Equal("Failed to read calibration level file '" + m_data.PathOf("levels.csv") + "'", ReadLevelsError());
             Assert.Equal("Inconsistent number of fields in header and record", ReadLevelsError("C,u,x,1,2,3", "B,u,x,1,2"));
@@ -245,10 +271,12 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
             Assert.Empty(m_context.BatchFiles);
             Assert.Empty(randomTempFiles().Except(tempFiles));
 
+            m_session.ImportMethodFromAcquisition(Path.Combine(DataFolder, "Sim.d"));
             m_session.MethodDataSet.ClearMethod();
             OpenBatch("Cal");
             m_session.ImportMethodFromBatchFile(BatchFolder, "Cal");
             Assert.Equal("A", CompoundNames());
+            Assert.Equal(SamplePath, Path.GetFullPath(m_session.AcquisitionSamplePath));
             Assert.Equal("ThreeCompounds.d in " + DataFolder + ", LC", MethodSample());
             Assert.Equal(2523, m_session.CompoundSetup.GetTotalIonChromatogram().YValues.Max(), 0);
 

@@ -90,7 +90,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
             IChromatogram tic = setup.GetTotalIonChromatogram();
             Assert.Equal(107, tic.Count);
             Assert.Equal(new[] { 0.3, 5.6 }, new[] { tic.XValues[0], tic.XValues.Last() });
-            Assert.Equal(5.3 / 107, ((CompoundSetup)setup).GetAverageRetentionTimeStep(), 9);
+            Assert.Equal(0.05, ((CompoundSetup)setup).GetAverageRetentionTimeStep(), 9);
 
             Signal dad = setup.GetAcquiredSignals().Single(s => s.DeviceName == "DAD");
             IChromatogram dadTrace = setup.GetTotalSignalChromatogram(0, 3, dad);

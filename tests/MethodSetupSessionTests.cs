@@ -133,14 +133,16 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
         [Fact]
         public void ImportMethodFromAcquisition_MergesSameNamedCompounds_AndSeparatesIsomers()
         {
-            // A: 150.1>91 peak at 1.0 (height 1000), 65 at 40 %; 300>200 peaks at 1.5 (1000) and 1.85 (600), 150 at 1.5 (500, 50 %) and 1.85 (150, 25 %).
+            // A: 150.1>91 peak at 1.0 (height 1000), 65 at 40 %; 300>200 peaks at 1.5 (1000, area 150), 1.85 (600, area 90) and a
+            // narrow one at 1.2 (area 14.25, too small to be an isomer's), 150 at 1.5 (500, 50 %), 1.85 (150, 25 %) and 1.2 (area
+            // 7.125, 9.5 % of the largest, as the 200 one).
             StringBuilder scans = new StringBuilder("segment 0.3 3\n");
             for (int i = 6; i <= 60; i++)
             {
                 double t = i * 0.05;
                 double a = Triangle(t, 1.0, 1000);
                 scans.AppendFormat(CultureInfo.InvariantCulture, "{0} MultipleReaction + 150.1 91:{1} 65:{2}\n{0} MultipleReaction + 300 200:{3} 150:{4}\n",
-                    t, a, 0.4 * a, Triangle(t, 1.5, 1000) + Triangle(t, 1.85, 600), Triangle(t, 1.5, 500) + Triangle(t, 1.85, 150));
+                    t, a, 0.4 * a, Triangle(t, 1.5, 1000) + Triangle(t, 1.85, 600) + Triangle(t, 1.2, 285, 0.05), Triangle(t, 1.5, 500) + Triangle(t, 1.85, 150) + Triangle(t, 1.2, 142.5, 0.05));
             }
             File.WriteAllText(m_data.PathOf("Isomers.d/AcqData/scans.txt"), scans.ToString());
             WriteAcquisitionMethod("Isomers.d", Compound("A", 150.1, 1, 91) + Compound("A", 150.1, 1, 65) + Compound("X", 300, 1, 200, 150) + Compound("Y", 300, 1, 200, 150));
@@ -154,11 +156,13 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
             Assert.Equal("0:A 2:X 3:Y", string.Join(" ", m_session.MethodDataSet.TargetCompound.Select("", "CompoundID").Cast<QuantitationDataSet.TargetCompoundRow>().Select(c => c.CompoundID + ":" + c.CompoundName)));
             IChromPeak y = m_session.CompoundSetup.GetCompoundData(3).SelectedPeak;
             Assert.Equal(new[] { 1.85, 600 }, new[] { y.CenterX, y.Height }.Select(v => Math.Round(v, 6)));
+            // The separation's edits are committed with the import's.
+            Assert.False(m_session.MethodDataSet.HasChanges());
         }
 
-        private static double Triangle(double t, double apex, double height)
+        private static double Triangle(double t, double apex, double height, double halfWidth = 0.15)
         {
-            return Math.Round(Math.Max(0, height * (1 - Math.Abs(t - apex) / 0.15)), 3);
+            return Math.Round(Math.Max(0, height * (1 - Math.Abs(t - apex) / halfWidth)), 3);
         }
 
         [Fact]
@@ -174,12 +178,20 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Tests
             Assert.Equal("A 1.00 1 150.1>91 65:40\nB 2.00 1 200.2>152.1 110:25\nC 4.50 2 250.3>180.1 120:60\nD 4.50 2 250.3>180.1 120:60", Describe());
             Assert.Equal("0:A 1:B 2:C 3:D", string.Join(" ", m_session.MethodDataSet.TargetCompound.Select("", "CompoundID").Cast<QuantitationDataSet.TargetCompoundRow>().Select(c => c.CompoundID + ":" + c.CompoundName)));
             Assert.Equal("0:6.25 0:12.5 0:25 0:50 0:100", string.Join(" ", m_session.MethodDataSet.Calibration.Select("", "LevelConcentration").Cast<QuantitationDataSet.CalibrationRow>().Select(c => c.CompoundID + ":" + c.LevelConcentration)));
+
+            // A's new qualifier 39 goes beside 65; appended again it is found there, though 65 comes first.
+            string third = CopySample("Third.d", Compound("A", 150.1, 1, 91, 39));
+            m_session.AppendMethodFromAcquisition(third);
+            m_session.AppendMethodFromAcquisition(third);
+            Assert.StartsWith("A 1.00 1 150.1>91 65:40 39:", Describe());
+            Assert.Equal(2, m_session.MethodDataSet.TargetQualifier.Select("CompoundID=0").Length);
         }
 
         [Fact]
         public void ValidateMethodSetup_AFreshMethodHasNoErrors_AndAMethodSavedAsBatchValidatesTheSame()
         {
             ImportWithLevels();
+            m_session.MethodDataSet.TargetCompound.FindByBatchIDSampleIDCompoundID(-1, -1, 0)["UncertaintyRelativeOrAbsolute"] = "Relative";
             Assert.Equal("", Errors(m_session.ValidateMethodSetup()));
             m_session.MethodDataSet.TargetCompound.FindByBatchIDSampleIDCompoundID(-1, -1, 1)["CompoundName"] = DBNull.Value;
             m_session.MethodDataSet.SaveAs(m_data.PathOf("Method.batch.xml"));

@@ -678,7 +678,11 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                 // Create the DotProductSearch object
                 MSLibraryFormat libraryFormat = LibraryManager.InferLibraryFormat(libraryName);
                 // A new DotProductSearch is created for every search call, and IdentifyCompounds
-                // uses its Library afterwards. Dispose releases only the last one.
+                // uses its Library afterwards. The previous one is released first.
+                if (this.dps != null)
+                {
+                    this.dps.Dispose();
+                }
                 this.dps = new DotProductSearch(libraryName, libraryFormat, sp);
 
                 // Perform a library search of each deconvolution result against the specified library.

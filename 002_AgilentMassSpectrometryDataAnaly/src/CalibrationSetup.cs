@@ -513,10 +513,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
         /// </param>
         private void ReadCalibrationLevelsInCSVFormat(string levelDataString)
         {
-            // Only Environment.NewLine is treated as a line break, so a file with other line
-            // endings is read as fewer, longer lines.
+            // Lines may end in CR LF or LF alone, whatever the system's own line end.
             string[] lines = levelDataString.Split(new string[] { 
-                                            Environment.NewLine }
+                                            "\r\n", "\n" }
                                             , StringSplitOptions.RemoveEmptyEntries);
 
             // use compound name as key to sort the levels, store their concentrations
@@ -528,8 +527,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             // use ',' to number separator; otherwise, use ';' to separate numbers.
             int expectedFieldNum = 0;
             // The separator follows the current culture: ',' when the decimal mark is '.',
-            // otherwise ';'. Numbers are parsed further down with CurrentUICulture, which may not
-            // be the same culture.
+            // otherwise ';'. Numbers are parsed further down with the same culture.
             char splitChar = (CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator == "."? ',' : ';');
             foreach (string line in lines)
             {
@@ -607,7 +605,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                 for (int i = firstLevelId; i < fields.Length; i++)
                 {
                     conList.Add(double.Parse(fields[i],
-                                CultureInfo.CurrentUICulture));
+                                CultureInfo.CurrentCulture));
                 }
 
                 // When a compound name repeats, only its first line is used.

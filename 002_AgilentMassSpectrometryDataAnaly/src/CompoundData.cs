@@ -92,9 +92,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
         static internal double GetRetentionTimeStep(IChromatogram chrom)
         {
             double rtStep = 0.0;
-            if (null != chrom && 0 < chrom.Count)
+            if (null != chrom && 1 < chrom.Count)
             {
-                rtStep = (chrom.Limits.XMax - chrom.Limits.XMin) / chrom.Count;
+                rtStep = (chrom.Limits.XMax - chrom.Limits.XMin) / (chrom.Count - 1);
             }
             return rtStep;
         }

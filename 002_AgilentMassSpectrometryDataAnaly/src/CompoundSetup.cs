@@ -409,12 +409,12 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 		//GetAverageRetentionTimeStep
         public double GetAverageRetentionTimeStep()
         {
-            // Refreshes the cached TIC first. The step is the TIC's time span divided by its point
-            // count, for example 0–10 min over 2000 points gives 0.005; with no TIC the result is
-            // 0.
+            // Refreshes the cached TIC first. The step is the TIC's time span divided by the gaps
+            // between its points, for example 0–10 min over 2001 points gives 0.005; with no TIC,
+            // or a single point, the result is 0.
             this.tic = GetTotalIonChromatogram();
-            double rtStep = this.tic != null ? 
-                (this.tic.Limits.XMax - this.tic.Limits.XMin) / this.tic.Count : 0;
+            double rtStep = this.tic != null && this.tic.Count > 1 ? 
+                (this.tic.Limits.XMax - this.tic.Limits.XMin) / (this.tic.Count - 1) : 0;
             return rtStep;
         }
 
@@ -941,8 +941,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             {
 				QuantitationDataSet.BatchRow[] sampleRows = 
 					QuerySamples(batchDataSet, batchId, useCals, useQCs);
-				// No matching samples: nothing is changed.
-				if (sampleRows.Length == 0)
+				// No sample type chosen or no matching samples: nothing is changed.
+				if (sampleRows == null || sampleRows.Length == 0)
 				{
 					return;
 				}
@@ -985,12 +985,18 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 								// caches.
 								IMSDataAccess dataAccess = MSDataAccess.OpenSampleData(
 									(QuantitationDataSet)batchDataSet, batchId, sampleRow.SampleID, dataFilePath);
-
-								double ratio = GetMeasuredQualifierRatio(dataAccess, tQualifierRow);
-								if (ratio >= 0)
+								try
 								{
-									ratioSum += ratio;
-									ratioCount++;
+									double ratio = GetMeasuredQualifierRatio(dataAccess, tQualifierRow);
+									if (ratio >= 0)
+									{
+										ratioSum += ratio;
+										ratioCount++;
+									}
+								}
+								finally
+								{
+									dataAccess.CloseSampleData();
 								}
 							}
 						}
@@ -1174,12 +1180,13 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 			// exception. The fallback needs OnMethodEditStarted to have created autoSetup.
 			try
 			{
-				AcquisitionMethodReader acqReader =
-                    new AcquisitionMethodReader(this.acqMethod);
-                acqReader.ReadFromSample(sampleDirPath);
-                // The reader has already filled acqMethod by this point, so it is released before
-                // the file is opened and compounds are built.
-                acqReader.Dispose();
+				// The reader fills acqMethod and is released before the file is opened and compounds
+				// are built, or when it throws.
+				using (AcquisitionMethodReader acqReader =
+                    new AcquisitionMethodReader(this.acqMethod))
+				{
+					acqReader.ReadFromSample(sampleDirPath);
+				}
                 // The flag is set only after the method was read; the catch block clears it again
                 // on failure.
                 this.loadFromAcquisition = true;

@@ -210,7 +210,6 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                                 m_compoundSetup.UpdateIonResponseTable(qualifierRow, currPeak.Area, currPeak.Height);
                             }
                         }
-                        MethodDataSet.BeginChange();
                     }
                 }
             }

@@ -344,16 +344,14 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
         foreach (QuantitationDataSet.TargetQualifierRow row in qualifierRows)
         {
           replace = false;
-          // Existing qualifiers are checked in order, and the first one that leads to an add or a
-          // replace ends the method.
+          // Existing qualifiers are checked in order, and the first one of the same ion (or with a
+          // blank one) ends the method.
           if (!row.IsMZNull() && !row.IsSelectedMZNull())
           {
-            // A different m/z or selected m/z counts as a new ion, so it is added beside the
-            // existing ones.
+            // A different m/z or selected m/z is another ion: a later qualifier may have the same.
             if ((newRow.MZ != row.MZ) || (newRow.SelectedMZ != row.SelectedMZ))
             {
-              AddQualifierRow(method, compoundRow, newRow);
-              return;
+              continue;
             }
             else
             {
@@ -382,9 +380,12 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             // QualifierID.
             method.TargetQualifier.RemoveTargetQualifierRow(row);
             AddQualifierRow(method, compoundRow, newRow);
-            return;
           }
+          return;
         }
+
+        // No existing qualifier has the ion, so it is added beside them.
+        AddQualifierRow(method, compoundRow, newRow);
       }
     }
 

@@ -32,8 +32,17 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             MethodSetupSession session = new MethodSetupSession(context);
             setupSessions[context] = session;
 
-            context.StartMethodEditing(silent);
-            session.compoundSetup.OnMethodEditStarted();
+            // A start that fails ends the session again, so the context can be started anew.
+            try
+            {
+                context.StartMethodEditing(silent);
+                session.compoundSetup.OnMethodEditStarted();
+            }
+            catch
+            {
+                session.EndMethodSetup(true);
+                throw;
+            }
 
             return session;
         }
@@ -226,6 +235,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                         throw new ApplicationCommandException(ExceptionMessages.ErrMsg_MethodSampleNotFound);
 
                     compoundSetup.CreateDataAccessForBatchSample(context.BatchDataSet, methodSampleRow.BatchID, methodSampleRow.SampleID);
+                    acquisitionSamplePath = compoundSetup.DataAccess.SampleDataPath;
                     this.MethodDataSet.ImportFromSample(methodSampleRow.BatchID, methodSampleRow.SampleID);
                     // Returning here skips the temporary-context round trip below.
                     return;

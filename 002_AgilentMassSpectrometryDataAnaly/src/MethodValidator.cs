@@ -552,10 +552,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             }
             else
             {
-                // Only Absolute and Fixed are accepted; any other UncertaintyMode value is
-                // reported as invalid.
+                // Only Absolute and Relative are accepted; any other value is reported as invalid.
                 if (compoundRow.UncertaintyRelativeOrAbsolute != UncertaintyMode.Absolute.ToString() &&
-                    compoundRow.UncertaintyRelativeOrAbsolute != UncertaintyMode.Fixed.ToString())
+                    compoundRow.UncertaintyRelativeOrAbsolute != UncertaintyMode.Relative.ToString())
                 {
                     msgList.Add(new MethodValidationMessage(rowId, compoundTable.UncertaintyRelativeOrAbsoluteColumn, string.Format(CultureInfo.CurrentUICulture, Resources.Msg_UncertaintyModeInvalid, compoundRow.UncertaintyRelativeOrAbsolute)));
                 }
@@ -1545,10 +1544,10 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             {
                 string compoundName = compoundRow.GetCompoundName();
                 int tSeg = compoundRow.IsTimeSegmentNull() ? 0 : compoundRow.TimeSegment;
-                // The key is the name with the time segment appended, and a null segment counts as
-                // 0. Because there is no separator, "A1" in segment 2 and "A" in segment 12 both
-                // give "A12" and are reported as duplicates.
-                string tKey = compoundName + tSeg;
+                // The key is the name with the time segment appended after a separator, and a null
+                // segment counts as 0, so "A1" in segment 2 ("A1|2") and "A" in segment 12 ("A|12")
+                // differ.
+                string tKey = compoundName + "|" + tSeg;
                 if (compoundNameByUniqueName.ContainsKey(tKey))
                 {
                     msgList.Add(new MethodValidationMessage(

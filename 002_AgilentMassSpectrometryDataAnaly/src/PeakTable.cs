@@ -242,7 +242,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             }
             else
             {
-                peakScore = peakResponseRatio / SMALL_PEAK_RESPONSE_RATIO;
+                peakScore = SMALL_PEAK_SCORE_POINT * peakResponseRatio / SMALL_PEAK_RESPONSE_RATIO;
             }
 
             return peakScore;

@@ -72,7 +72,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
     public enum UncertaintyMode
     {
         Absolute,
-        Fixed,
+        Relative,
     }
 
     public enum RTRecognitionWindowUnits

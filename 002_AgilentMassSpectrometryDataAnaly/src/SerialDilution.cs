@@ -15,8 +15,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
         static SerialDilution()
         {
             string decimalSeparator = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
-            // The decimal separator comes from CurrentCulture, but the factors are parsed with
-            // CurrentUICulture, so the two cultures should agree.
+            // The decimal separator comes from CurrentCulture, which the factors are parsed with.
             DilutionSchemaRegex = new Regex("(^1(" + separator + "\\d+?(\\" + decimalSeparator + "?\\d*))+$)");
         }
 
@@ -34,7 +33,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             {
                 for (int i = 0; i < n; i++)
                 {
-                    dilutionFactors[i] = Double.Parse(factors[i + 1], CultureInfo.CurrentUICulture);
+                    dilutionFactors[i] = Double.Parse(factors[i + 1], CultureInfo.CurrentCulture);
                 }
             }
             catch (Exception ex)
@@ -120,7 +119,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                     {
                         try
                         {
-                            dilutions[i] = Double.Parse(factors[i], CultureInfo.CurrentUICulture);
+                            dilutions[i] = Double.Parse(factors[i], CultureInfo.CurrentCulture);
                         }
                         catch (Exception ex)
                         {
