@@ -413,8 +413,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             // between its points, for example 0–10 min over 2001 points gives 0.005; with no TIC,
             // or a single point, the result is 0.
             this.tic = GetTotalIonChromatogram();
-            double rtStep = this.tic != null && this.tic.Count > 1 ? 
-                (this.tic.Limits.XMax - this.tic.Limits.XMin) / (this.tic.Count - 1) : 0;
+            double rtStep = CompoundData.GetRetentionTimeStep(this.tic);
             return rtStep;
         }
 
