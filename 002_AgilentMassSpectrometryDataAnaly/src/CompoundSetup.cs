@@ -134,8 +134,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                     this.ionResponseTable.Clear();
                 }
 
-                // The sample file is closed here before the reference is dropped, unlike
-                // ClearCachedData, which only drops the reference.
+                // The sample file is closed here before the reference is dropped.
                 if (this.dataAccess != null)
                 {
                     this.dataAccess.CloseSampleData();
@@ -1276,10 +1275,16 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
         {
             // Opens a stand-alone file with batch and sample IDs of -1, the IDs of method-level
             // rows, using the absolute path. The sample name and path are recorded before the
-            // open, and the attributes after it.
+            // open, and the attributes after it. A file still open is closed once the new one
+            // has opened.
             this.methodSetup.MethodDataSet.SetSampleNameAndPath(sampleDirPath);
+            IMSDataAccess previous = this.dataAccess;
             this.dataAccess = MSDataAccess.OpenSampleData(
                 this.methodSetup.MethodDataSet, -1, -1, Path.GetFullPath(sampleDirPath));
+            if (previous != null)
+            {
+                previous.CloseSampleData();
+            }
             SubtractBackgroundIfNeeded();
 
 			this.methodSetup.MethodDataSet.SetSampleAttributes(
@@ -1769,6 +1774,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 
 							// Swap the responses
 							UpdateIonResponseTable(compoundRow, quantArea, quantArea);
+							qRespArea = pRespArea;
 
 							// From here on the ratio is below 1, and it also rescales the
 							// compound's other qualifiers.
@@ -1785,9 +1791,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 						qualifierRow.RelativeResponse = 100 * ratio;
 
 						// Stored under the key built from the qualifier's current, possibly
-						// swapped, m/z; failures in this block are swallowed, and the qualifier
-						// row remains added.
-						UpdateIonResponseTable(qualifierRow, maxPeak.Area, maxPeak.Height);
+						// swapped, m/z, with the response of the ion at that m/z; failures in this
+						// block are swallowed, and the qualifier row remains added.
+						UpdateIonResponseTable(qualifierRow, qRespArea, qRespArea);
 					}
 				}
 			}
@@ -2921,9 +2927,13 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 			this.ionResponseTable.Clear();
 			this.tic = null;
 
-			// Only the reference is dropped here; CloseSampleData is not called.
+			// The sample file is closed before the reference is dropped.
 			if (clearDataAccess)
 			{
+				if (this.dataAccess != null)
+				{
+					this.dataAccess.CloseSampleData();
+				}
 				this.dataAccess = null;
 			}
 		}
