@@ -120,7 +120,6 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.CheckBatchFiles
                 // m_exception.
                 RemotePicardHasher hasher = new RemotePicardHasher();
                 this.m_hashOk = hasher.Check(this.m_folder);
-                hasher = null;
             }
             finally
             {

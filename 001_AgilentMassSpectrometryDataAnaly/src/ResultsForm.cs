@@ -35,9 +35,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.CheckBatchFiles
         private System.Threading.ManualResetEvent m_evtDone;
 
         /// <summary>
-        /// Determines whether Piard Sample Files should be checked
+        /// Determines whether Picard Sample Files should be checked
         /// </summary>
-        private bool m_checkPiardSamples = true;
+        private bool m_checkPicardSamples = true;
 
         /// <summary>
         /// Determines whether Picard Method Files should be checked
@@ -182,9 +182,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.CheckBatchFiles
             foreach (string folder in m_folders)
             {
                 // Create a new DirectoryChecker.
-                DirectoryChecker fileChecker =
+                DirectoryChecker folderChecker =
                     new DirectoryChecker(folder, m_recursive,
-                                         m_checkPiardSamples, m_checkPicardMethods,
+                                         m_checkPicardSamples, m_checkPicardMethods,
                                          checkedFiles,
                                          m_evtAbort);
 
@@ -194,13 +194,13 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.CheckBatchFiles
                 try
                 {
                     // Link the appropiate events.
-                    fileChecker.Started += this.OnCheckFolderStarted;
-                    fileChecker.Complete += this.OnCheckFolderComplete;
-                    fileChecker.FileCheckStarted += this.OnCheckFileStarted;
-                    fileChecker.FileCheckComplete += this.OnCheckFileComplete;
+                    folderChecker.Started += this.OnCheckFolderStarted;
+                    folderChecker.Complete += this.OnCheckFolderComplete;
+                    folderChecker.FileCheckStarted += this.OnCheckFileStarted;
+                    folderChecker.FileCheckComplete += this.OnCheckFileComplete;
 
                     // Do the checking.
-                    fileChecker.Check();
+                    folderChecker.Check();
                 }
                 catch (Exception e)
                 {
@@ -212,10 +212,10 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.CheckBatchFiles
                 }
                 finally
                 {
-                    fileChecker.Started -= this.OnCheckFolderStarted;
-                    fileChecker.Complete -= this.OnCheckFolderComplete;
-                    fileChecker.FileCheckStarted -= this.OnCheckFileStarted;
-                    fileChecker.FileCheckComplete -= this.OnCheckFileComplete;
+                    folderChecker.Started -= this.OnCheckFolderStarted;
+                    folderChecker.Complete -= this.OnCheckFolderComplete;
+                    folderChecker.FileCheckStarted -= this.OnCheckFileStarted;
+                    folderChecker.FileCheckComplete -= this.OnCheckFileComplete;
                 }
             }
 
@@ -866,7 +866,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.CheckBatchFiles
             this.components = new System.ComponentModel.Container();
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(ResultsForm));
             System.Windows.Forms.ToolStripSeparator separator1;
-            System.Windows.Forms.ToolStripMenuItem menuItemWindow;
+            System.Windows.Forms.ToolStripMenuItem menuItemView;
             System.Windows.Forms.ToolStripMenuItem menuItemHelp;
             System.Windows.Forms.ToolStripButton toolStripButtonOpenFolders;
             System.Windows.Forms.ToolStripSeparator toolStripSeparator2;
@@ -949,7 +949,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.CheckBatchFiles
             menuItemHelpTopics = new System.Windows.Forms.ToolStripMenuItem();
             toolStripSeparator = new System.Windows.Forms.ToolStripSeparator();
             menuItemAbout = new System.Windows.Forms.ToolStripMenuItem();
-            menuItemWindow = new System.Windows.Forms.ToolStripMenuItem();
+            menuItemView = new System.Windows.Forms.ToolStripMenuItem();
             menuItemShowErrorOnly = new System.Windows.Forms.ToolStripMenuItem();
             toolStripButtonHelp = new System.Windows.Forms.ToolStripButton();
             this.m_statusStrip.SuspendLayout();
@@ -1199,13 +1199,13 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.CheckBatchFiles
             menuItemAbout.Tag = "About";
             menuItemAbout.Click += new System.EventHandler(this.OnCommand);
             // 
-            // menuItemWindow
+            // menuItemView
             // 
-            menuItemWindow.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            menuItemView.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
             menuItemShowErrorOnly});
-            menuItemWindow.Name = "menuView";
-            resources.ApplyResources(menuItemWindow, "menuView");
-            menuItemWindow.DropDownOpening += new System.EventHandler(this.OnUpdateTools);
+            menuItemView.Name = "menuView";
+            resources.ApplyResources(menuItemView, "menuView");
+            menuItemView.DropDownOpening += new System.EventHandler(this.OnUpdateTools);
             // 
             // menuItemShowErrorOnly
             // 
@@ -1256,7 +1256,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.CheckBatchFiles
             this.m_menuStrip.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
             menuItemFile,
             menuItemEdit,
-            menuItemWindow,
+            menuItemView,
             menuItemCheckBatch,
             menuItemHelp});
             resources.ApplyResources(this.m_menuStrip, "m_menuStrip");
