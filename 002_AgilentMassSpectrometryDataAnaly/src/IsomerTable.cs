@@ -168,7 +168,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                         peakTable.AddPeakList(compoundRow.CompoundID, qualifierData.PeakList);
                     }
                 }
-                Dictionary<short, IChromPeak> peakMap = peakTable.GetPeakAssigment();
+                Dictionary<short, IChromPeak> peakMap = peakTable.GetPeakAssignment();
                 AssignIsomerPeaks(isomers, peakMap);
             }
         }

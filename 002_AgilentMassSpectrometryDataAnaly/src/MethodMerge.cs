@@ -87,8 +87,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
     private void MoveMethodData(MethodDataSet sourceMethod)
     {
       // The source's flags are saved so the finally block can put them back after the move.
-      bool enableConstraints = sourceMethod.EnforceConstraints;
-      bool enableColumns = sourceMethod.ColumnEventsDisabled;
+      bool savedEnforceConstraints = sourceMethod.EnforceConstraints;
+      bool savedColumnEventsDisabled = sourceMethod.ColumnEventsDisabled;
       try
       {
         Method.BeginChange();
@@ -117,8 +117,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
         Method.EndChange();
         sourceMethod.AcceptChanges();
         sourceMethod.EndChange();
-        sourceMethod.EnforceConstraints = enableConstraints;
-        sourceMethod.ColumnEventsDisabled = enableColumns;
+        sourceMethod.EnforceConstraints = savedEnforceConstraints;
+        sourceMethod.ColumnEventsDisabled = savedColumnEventsDisabled;
       }
     }
 
@@ -143,7 +143,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
           string name = newRow.GetCompoundName();
           if (name != null)
           {
-            QuantitationDataSet.TargetCompoundRow row = null;
+            QuantitationDataSet.TargetCompoundRow row;
             if (compoundTable.TryGetValue(name, out row))
             {
               MergeCompound(Method, row, newRow);
@@ -227,7 +227,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
       QuantitationDataSet.TargetCompoundRow newRow = method.TargetCompound.NewTargetCompoundRow();
       // The ID is taken before the row is added, and it replaces whatever CompoundID the column
       // copy brings in.
-      short newCompoundID = method.FindUnusedCompoundID(-1, -1);
+      short newCompoundID = method.FindUnusedCompoundID(MethodSetupSession.BatchID, MethodSetupSession.SampleID);
 
       foreach (DataColumn column in method.TargetCompound.Columns)
       {
@@ -252,7 +252,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
       QuantitationDataSet.TargetQualifierRow newRow = method.TargetQualifier.NewTargetQualifierRow();
       // Qualifier IDs are looked up per compound, so they only need to be unique within the parent
       // compound.
-      short newQualiferID = method.FindUnusedQualifierID(compoundRow);
+      short newQualifierID = method.FindUnusedQualifierID(compoundRow);
 
       foreach (DataColumn column in method.TargetQualifier.Columns)
       {
@@ -261,7 +261,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
       // Linking to the destination compound's ID attaches the qualifier to the new parent and not
       // to the ID it had in the source.
       newRow.CompoundID = compoundRow.CompoundID;
-      newRow.QualifierID = newQualiferID;
+      newRow.QualifierID = newQualifierID;
       method.TargetQualifier.AddTargetQualifierRow(newRow);
     }
 
@@ -340,10 +340,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
       }
       else
       {
-        bool replace;
         foreach (QuantitationDataSet.TargetQualifierRow row in qualifierRows)
         {
-          replace = false;
+          bool replace = false;
           // Existing qualifiers are checked in order, and the first one of the same ion (or with a
           // blank one) ends the method.
           if (!row.IsMZNull() && !row.IsSelectedMZNull())

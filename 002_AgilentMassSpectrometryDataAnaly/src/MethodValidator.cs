@@ -71,7 +71,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                 foreach (QuantitationDataSet.BatchRow sampRow in sampleRows)
                 {
                     // Do not bother validating Blank Calibration Samples. They will not get used in internal calibration.
-                    if (sampRow.IsSampleTypeNull() || (!(sampRow.SampleType == SampleType.BlankCalibration.ToString())))
+                    if (sampRow.IsSampleTypeNull() || sampRow.SampleType != SampleType.BlankCalibration.ToString())
                     {
                         // Row-level fields come first, then compounds, calibration levels and
                         // qualifiers. Pass 2 needs the whole compound set, so it runs last.
@@ -80,7 +80,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 
                         // Level matching and cal-check checks apply only to a sample that is its
                         // own calibration reference.
-                        if ((sampRow.SampleID == sampRow.CalibrationReferenceSampleID))
+                        if (sampRow.SampleID == sampRow.CalibrationReferenceSampleID)
                         {
                             MatchSampleWithLevel(sampRow);
                             ValidateCC(sampleRows, sampRow);
@@ -132,7 +132,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             {
 
                 // Get the sample row
-                QuantitationDataSet.BatchRow sampleRow = methodDataSet.Batch.FindByBatchIDSampleID(-1, -1);
+                QuantitationDataSet.BatchRow sampleRow = methodDataSet.Batch.FindByBatchIDSampleID(MethodSetupSession.BatchID, MethodSetupSession.SampleID);
 
                 // Validate it
                 ValidateSample(sampleRow, false);
@@ -207,7 +207,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                 return;
 
             SampleRowId sampleRowId = new SampleRowId(sampleRow.BatchID, sampleRow.SampleID);
-            QuantitationDataSet.BatchDataTable SampleTable = (QuantitationDataSet.BatchDataTable)sampleRow.Table;
+            QuantitationDataSet.BatchDataTable sampleTable = (QuantitationDataSet.BatchDataTable)sampleRow.Table;
 
             string levelName = sampleRow.LevelName;
 
@@ -231,7 +231,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                 if (!foundMatch)
                 {
                     // No calibration levels
-                    msgList.Add(new MethodValidationMessage(sampleRowId, SampleTable.LevelNameColumn, String.Format(CultureInfo.CurrentUICulture, Resources.Msg_NoMatchingLevel, compoundRow.CompoundName, sampleRow.DataFileName, levelName)));
+                    msgList.Add(new MethodValidationMessage(sampleRowId, sampleTable.LevelNameColumn, String.Format(CultureInfo.CurrentUICulture, Resources.Msg_NoMatchingLevel, compoundRow.CompoundName, sampleRow.DataFileName, levelName)));
                 }
             }
         }
@@ -242,12 +242,12 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
         /// </summary>
         internal static void ValidateSampleRow(QuantitationDataSet.BatchRow sampleRow)
         {
-            QuantitationDataSet.BatchDataTable SampleTable = (QuantitationDataSet.BatchDataTable)sampleRow.Table;
+            QuantitationDataSet.BatchDataTable sampleTable = (QuantitationDataSet.BatchDataTable)sampleRow.Table;
             SampleRowId sampleRowId = new SampleRowId(sampleRow.BatchID, sampleRow.SampleID);
 
             if (sampleRow.IsSampleTypeNull())
             {
-                msgList.Add(new MethodValidationMessage(sampleRowId, SampleTable.SampleTypeColumn, Resources.Msg_SampleTypeNull));
+                msgList.Add(new MethodValidationMessage(sampleRowId, sampleTable.SampleTypeColumn, Resources.Msg_SampleTypeNull));
             }
             else
             {
@@ -260,7 +260,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                 }
                 catch (Exception)
                 {
-                    msgList.Add(new MethodValidationMessage(sampleRowId, SampleTable.SampleTypeColumn, Resources.Msg_SampleTypeInvalid + sampleRow.SampleType));
+                    msgList.Add(new MethodValidationMessage(sampleRowId, sampleTable.SampleTypeColumn, Resources.Msg_SampleTypeInvalid + sampleRow.SampleType));
                 }
 
                 // Validate level name.
@@ -270,34 +270,34 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                     // SampleType never reaches this check, because it was reported above.
                     if (sampleRow.SampleType == SampleType.StdAddition.ToString() || sampleRow.SampleType == SampleType.Unspecified.ToString())
                     {
-                        msgList.Add(new MethodValidationMessage(sampleRowId, SampleTable.LevelNameColumn, Resources.Msg_SampleLevelNameNull));
+                        msgList.Add(new MethodValidationMessage(sampleRowId, sampleTable.LevelNameColumn, Resources.Msg_SampleLevelNameNull));
                     }
                 }
             }
 
             if (sampleRow.IsDataFileNameNull())
             {
-                msgList.Add(new MethodValidationMessage(sampleRowId, SampleTable.DataFileNameColumn, Resources.Msg_DataFileNameNull));
+                msgList.Add(new MethodValidationMessage(sampleRowId, sampleTable.DataFileNameColumn, Resources.Msg_DataFileNameNull));
             }
 
             if (sampleRow.IsDataPathNameNull())
             {
-                msgList.Add(new MethodValidationMessage(sampleRowId, SampleTable.DataPathNameColumn, Resources.Msg_DataPathNameNull));
+                msgList.Add(new MethodValidationMessage(sampleRowId, sampleTable.DataPathNameColumn, Resources.Msg_DataPathNameNull));
             }
 
             if (!sampleRow.IsDilutionNull() && sampleRow.Dilution <= 0.0)
             {
-                msgList.Add(new MethodValidationMessage(sampleRowId, SampleTable.DilutionColumn, Resources.Msg_DilutionInvalid));
+                msgList.Add(new MethodValidationMessage(sampleRowId, sampleTable.DilutionColumn, Resources.Msg_DilutionInvalid));
             }
 
             if (!sampleRow.IsSampleAmountNull() && sampleRow.SampleAmount <= 0.0)
             {
-                msgList.Add(new MethodValidationMessage(sampleRowId, SampleTable.SampleAmountColumn, Resources.Msg_SampleAmountInvalid));
+                msgList.Add(new MethodValidationMessage(sampleRowId, sampleTable.SampleAmountColumn, Resources.Msg_SampleAmountInvalid));
             }
 
             if (!sampleRow.IsTotalSampleAmountNull() && sampleRow.TotalSampleAmount <= 0.0)
             {
-                msgList.Add(new MethodValidationMessage(sampleRowId, SampleTable.TotalSampleAmountColumn, Resources.Msg_TotalSampleAmountInvalid));
+                msgList.Add(new MethodValidationMessage(sampleRowId, sampleTable.TotalSampleAmountColumn, Resources.Msg_TotalSampleAmountInvalid));
             }
         }
 
@@ -455,9 +455,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                 // These defaults stand in for a field that is null or unparsable. IsValidFit is
                 // called only when none of the three fields is null; a field that is present but
                 // unparsable still leaves its default in place for that call.
-                CurveFitType t = CurveFitType.Linear;
-                CurveFitOrigin o = CurveFitOrigin.ForceZero;
-                CurveFitWeighting w = CurveFitWeighting.Off;
+                CurveFitType fitType = CurveFitType.Linear;
+                CurveFitOrigin fitOrigin = CurveFitOrigin.ForceZero;
+                CurveFitWeighting fitWeighting = CurveFitWeighting.Off;
 
                 if (compoundRow.IsCurveFitNull())
                 {
@@ -467,7 +467,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                 {
                     try
                     {
-                        t = (CurveFitType)Enum.Parse(typeof(CurveFitType), compoundRow.CurveFit);
+                        fitType = (CurveFitType)Enum.Parse(typeof(CurveFitType), compoundRow.CurveFit);
                     }
                     catch (Exception)
                     {
@@ -482,7 +482,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                 {
                     try
                     {
-                        o = (CurveFitOrigin)Enum.Parse(typeof(CurveFitOrigin), compoundRow.CurveFitOrigin);
+                        fitOrigin = (CurveFitOrigin)Enum.Parse(typeof(CurveFitOrigin), compoundRow.CurveFitOrigin);
                     }
                     catch (Exception)
                     {
@@ -497,7 +497,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                 {
                     try
                     {
-                        w = (CurveFitWeighting)Enum.Parse(typeof(CurveFitWeighting), compoundRow.CurveFitWeight);
+                        fitWeighting = (CurveFitWeighting)Enum.Parse(typeof(CurveFitWeighting), compoundRow.CurveFitWeight);
                     }
                     catch (Exception)
                     {
@@ -507,11 +507,11 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 
                 if (!compoundRow.IsCurveFitNull() && !compoundRow.IsCurveFitWeightNull() && !compoundRow.IsCurveFitOriginNull())
                 {
-                    if (!CurveFit.IsValidFit(t, w, o))
+                    if (!CurveFit.IsValidFit(fitType, fitWeighting, fitOrigin))
                     {
                         // Passing false makes ValidateFit return the message text instead of
                         // throwing.
-                        msgList.Add(new MethodValidationMessage(rowId, compoundTable.CurveFitColumn, CurveFit.ValidateFit(t, w, o, false))); //no exception
+                        msgList.Add(new MethodValidationMessage(rowId, compoundTable.CurveFitColumn, CurveFit.ValidateFit(fitType, fitWeighting, fitOrigin, false))); //no exception
                     }
                 }
             }
@@ -800,25 +800,25 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
         {
             // The messages are placed on the column that matches the error kind. An error kind
             // that is not listed in the switch adds no message.
-            SmoothingParameterError sErr = Smoothing.CheckSmoothing(compoundRow);
-            if (sErr != SmoothingParameterError.None)
+            SmoothingParameterError smoothingError = Smoothing.CheckSmoothing(compoundRow);
+            if (smoothingError != SmoothingParameterError.None)
             {
-                string MsgTxt = Smoothing.GetSmoothingErrorMessage(sErr, compoundRow);
-                switch (sErr)
+                string messageText = Smoothing.GetSmoothingErrorMessage(smoothingError, compoundRow);
+                switch (smoothingError)
                 {
                     case SmoothingParameterError.AvgPointsLow:
                     case SmoothingParameterError.AvgPointsHigh:
-                        msgList.Add(new MethodValidationMessage(rowId, compoundTable.SmoothingColumn, MsgTxt));
+                        msgList.Add(new MethodValidationMessage(rowId, compoundTable.SmoothingColumn, messageText));
                         break;
                     case SmoothingParameterError.MovAvgWidthHigh:
                     case SmoothingParameterError.FuncWidthHigh:
                     case SmoothingParameterError.SavGolWidthLow:
                     case SmoothingParameterError.SavGolWidthHigh:
-                        msgList.Add(new MethodValidationMessage(rowId, compoundTable.SmoothingFunctionWidthColumn, MsgTxt));
+                        msgList.Add(new MethodValidationMessage(rowId, compoundTable.SmoothingFunctionWidthColumn, messageText));
                         break;
                     case SmoothingParameterError.GaussianWidthLow:
                     case SmoothingParameterError.GaussianWidthHigh:
-                        msgList.Add(new MethodValidationMessage(rowId, compoundTable.SmoothingGaussianWidthColumn, MsgTxt));
+                        msgList.Add(new MethodValidationMessage(rowId, compoundTable.SmoothingGaussianWidthColumn, messageText));
                         break;
                 }
             }
@@ -857,18 +857,18 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                     msgList.Add(new MethodValidationMessage(rowId, compoundTable.SelectedMZColumn, Resources.Msg_SelectedMZInvalid));
                 }
 
-                foreach (QuantitationDataSet.TargetQualifierRow qualiferRow in compoundRow.GetTargetQualifierRows())
+                foreach (QuantitationDataSet.TargetQualifierRow qualifierRow in compoundRow.GetTargetQualifierRows())
                 {
-                    if (qualiferRow.IsSelectedMZNull())
+                    if (qualifierRow.IsSelectedMZNull())
                     {
-                        QuantitationDataSet.TargetQualifierDataTable qualifierTable = (QuantitationDataSet.TargetQualifierDataTable)qualiferRow.Table;
-                        TargetQualifierRowId qualRowId = new TargetQualifierRowId(qualiferRow.BatchID, qualiferRow.SampleID, qualiferRow.CompoundID, qualiferRow.QualifierID);
+                        QuantitationDataSet.TargetQualifierDataTable qualifierTable = (QuantitationDataSet.TargetQualifierDataTable)qualifierRow.Table;
+                        TargetQualifierRowId qualRowId = new TargetQualifierRowId(qualifierRow.BatchID, qualifierRow.SampleID, qualifierRow.CompoundID, qualifierRow.QualifierID);
                         msgList.Add(new MethodValidationMessage(qualRowId, qualifierTable.SelectedMZColumn, Resources.Msg_SelectedMZNull));
                     }
-                    else if (qualiferRow.SelectedMZ <= 0.0)
+                    else if (qualifierRow.SelectedMZ <= 0.0)
                     {
-                        QuantitationDataSet.TargetQualifierDataTable qualifierTable = (QuantitationDataSet.TargetQualifierDataTable)qualiferRow.Table;
-                        TargetQualifierRowId qualRowId = new TargetQualifierRowId(qualiferRow.BatchID, qualiferRow.SampleID, qualiferRow.CompoundID, qualiferRow.QualifierID);
+                        QuantitationDataSet.TargetQualifierDataTable qualifierTable = (QuantitationDataSet.TargetQualifierDataTable)qualifierRow.Table;
+                        TargetQualifierRowId qualRowId = new TargetQualifierRowId(qualifierRow.BatchID, qualifierRow.SampleID, qualifierRow.CompoundID, qualifierRow.QualifierID);
                         msgList.Add(new MethodValidationMessage(qualRowId, qualifierTable.SelectedMZColumn, Resources.Msg_SelectedMZInvalid));
                     }
                 }
@@ -945,9 +945,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             }
             else if (scanType == ScanType.MRM || scanType == ScanType.QQQParent || scanType == ScanType.SIM || scanType == ScanType.Precursor)
             {
-                bool scanRangeAvailable = !compoundRow.IsMZScanRangeHighNull();
-                bool scanRangeAvailable2 = !compoundRow.IsMZScanRangeLowNull();
-                if (scanRangeAvailable && scanRangeAvailable2)
+                bool scanRangeHighSet = !compoundRow.IsMZScanRangeHighNull();
+                bool scanRangeLowSet = !compoundRow.IsMZScanRangeLowNull();
+                if (scanRangeHighSet && scanRangeLowSet)
                 {
                     // For these scan types the range needs High greater than Low, so equal ends
                     // are rejected too. If either end is missing, nothing is checked.
@@ -1165,7 +1165,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             }
 
             // Retention Time Window
-            bool timeWinValid = false;
+            bool timeWindowUnitsChecked = false;
             if (!compoundRow.IsRetentionTimeWindowNull())
             {
                 if (compoundRow.RetentionTimeWindow < 0)
@@ -1175,7 +1175,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 
                 // This is set whenever a window value exists, even a negative one. It only stops
                 // the units check below from running a second time and adding a duplicate message.
-                timeWinValid = true;
+                timeWindowUnitsChecked = true;
                 if (compoundRow.IsRetentionTimeWindowUnitsNull())
                 {
                     msgList.Add(new MethodValidationMessage(rowId, compoundTable.RetentionTimeWindowUnitsColumn, Resources.Msg_RetentionTimeWindowUnitsNull));
@@ -1336,7 +1336,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                 }
                 // The CC window shares the units column with the main window, so the units are
                 // checked here only if they were not already checked above.
-                if (!timeWinValid)
+                if (!timeWindowUnitsChecked)
                 {
                     if (compoundRow.IsRetentionTimeWindowUnitsNull())
                     {
@@ -1397,7 +1397,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
         {
             QuantitationDataSet.CalibrationDataTable calibTable = (QuantitationDataSet.CalibrationDataTable)calibRow.Table;
             CalibrationRowId rowId = new CalibrationRowId(calibRow.BatchID, calibRow.SampleID, calibRow.CompoundID, calibRow.LevelID);
-            bool calibrationTypeIsMultiPoint = false;
+            bool calibrationTypeHasLevels = false;
             bool levelEnable = false;
             bool levelConcentrationIsZero = false;
 
@@ -1411,9 +1411,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                 try
                 {
                     Enum.Parse(typeof(CalibrationType), calibRow.CalibrationType);
-                    // Despite its name, calibrationTypeIsMultiPoint is true for SingleLevel as
-                    // well as DefinedLevels and DefinedStartingLevel.
-                    calibrationTypeIsMultiPoint = (calibRow.CalibrationType == CalibrationType.SingleLevel.ToString()) ||
+                    calibrationTypeHasLevels = (calibRow.CalibrationType == CalibrationType.SingleLevel.ToString()) ||
                                                   (calibRow.CalibrationType == CalibrationType.DefinedLevels.ToString()) ||
                                                   (calibRow.CalibrationType == CalibrationType.DefinedStartingLevel.ToString());
                 }
@@ -1457,7 +1455,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                 compoundRow.CurveFitWeight == CurveFitWeighting.PredictedSingular.ToString()));
 
             // One of the levels cannot be zero
-            if (calibrationTypeIsMultiPoint && levelConcentrationIsZero && levelEnable && compoundNotApplicableForZeroConcentration)
+            if (calibrationTypeHasLevels && levelConcentrationIsZero && levelEnable && compoundNotApplicableForZeroConcentration)
             {
                 msgList.Add(new MethodValidationMessage(rowId, calibTable.LevelConcentrationColumn, String.Format(CultureInfo.CurrentUICulture, Resources.Msg_ZeroConcentrationWithSingularWeighting, compoundRow.CurveFitWeight)));
             }
@@ -1515,14 +1513,14 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
         /// Cross-row checks that need all of a sample's compounds at once. The level-consistency
         /// checks across compounds are skipped when the batch uses relative ISTD.
         /// </summary>
-        internal static void ValidateSamplePass2(QuantitationDataSet.BatchRow sampleRow, BatchAttributes ba)
+        internal static void ValidateSamplePass2(QuantitationDataSet.BatchRow sampleRow, BatchAttributes batchGlobals)
         {
             ValidateCompoundNames(sampleRow);
             ValidateISTDLinks(sampleRow);
             QuantitationDataSet.TargetCompoundRow[] compoundRows = sampleRow.GetTargetCompoundRows();
-            if (!ba.RelativeISTD)
+            if (!batchGlobals.RelativeISTD)
             {
-                if (sampleRow.SampleID == -1 || sampleRow.SampleID == sampleRow.CalibrationReferenceSampleID)
+                if (sampleRow.SampleID == MethodSetupSession.SampleID || sampleRow.SampleID == sampleRow.CalibrationReferenceSampleID)
                 {
                     ValidateCalibration(compoundRows);
                 }
@@ -1543,22 +1541,22 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             foreach (QuantitationDataSet.TargetCompoundRow compoundRow in compoundRows)
             {
                 string compoundName = compoundRow.GetCompoundName();
-                int tSeg = compoundRow.IsTimeSegmentNull() ? 0 : compoundRow.TimeSegment;
+                int timeSegment = compoundRow.IsTimeSegmentNull() ? 0 : compoundRow.TimeSegment;
                 // The key is the name with the time segment appended after a separator, and a null
                 // segment counts as 0, so "A1" in segment 2 ("A1|2") and "A" in segment 12 ("A|12")
                 // differ.
-                string tKey = compoundName + "|" + tSeg;
-                if (compoundNameByUniqueName.ContainsKey(tKey))
+                string uniqueName = compoundName + "|" + timeSegment;
+                if (compoundNameByUniqueName.ContainsKey(uniqueName))
                 {
                     msgList.Add(new MethodValidationMessage(
                         new TargetCompoundRowId(compoundRow.BatchID, compoundRow.SampleID, compoundRow.CompoundID),
                         ((QuantitationDataSet.TargetCompoundDataTable)compoundRow.Table).CompoundNameColumn,
-                        String.Format(CultureInfo.CurrentUICulture, Resources.Msg_DuplicateCompoundName, compoundName, tSeg),
+                        String.Format(CultureInfo.CurrentUICulture, Resources.Msg_DuplicateCompoundName, compoundName, timeSegment),
                         ValidationMessageType.Warning));
                 }
                 else
                 {
-                    compoundNameByUniqueName.Add(tKey, compoundName);
+                    compoundNameByUniqueName.Add(uniqueName, compoundName);
                 }
             }
         }
@@ -1859,33 +1857,33 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             // Okay, we know the tables are the same size.  Is the corresponding level of the tables the same?
             for (int i = 0; i < compoundCalibRows.Length; i++)
             {
-                QuantitationDataSet.CalibrationRow compoundRowRow = compoundCalibRows[i];
-                QuantitationDataSet.CalibrationRow istdRowRow = istdCalibRows[i];
+                QuantitationDataSet.CalibrationRow compoundCalibRow = compoundCalibRows[i];
+                QuantitationDataSet.CalibrationRow istdCalibRow = istdCalibRows[i];
 
-                if (compoundRowRow.LevelName != istdRowRow.LevelName)
+                if (compoundCalibRow.LevelName != istdCalibRow.LevelName)
                 {
-                    msgList.Add(new MethodValidationMessage(new CalibrationRowId(compoundRowRow.BatchID, compoundRowRow.SampleID, compoundRowRow.CompoundID, compoundRowRow.LevelID), ((QuantitationDataSet.CalibrationDataTable)compoundRowRow.Table).LevelNameColumn, Resources.Msg_LevelNameMismatch));
+                    msgList.Add(new MethodValidationMessage(new CalibrationRowId(compoundCalibRow.BatchID, compoundCalibRow.SampleID, compoundCalibRow.CompoundID, compoundCalibRow.LevelID), ((QuantitationDataSet.CalibrationDataTable)compoundCalibRow.Table).LevelNameColumn, Resources.Msg_LevelNameMismatch));
                 }
 
                 // When either row in a pair uses UseDefault, the type and path comparison is
                 // skipped for that pair only; the name check above has already run.
-                bool isTypeNull = compoundRowRow.CalibrationType == CalibrationType.UseDefault.ToString() ||
-                                  istdRowRow.CalibrationType == CalibrationType.UseDefault.ToString();
+                bool eitherUsesDefault = compoundCalibRow.CalibrationType == CalibrationType.UseDefault.ToString() ||
+                                  istdCalibRow.CalibrationType == CalibrationType.UseDefault.ToString();
 
-                if (isTypeNull)
+                if (eitherUsesDefault)
                 {
                     // ISTD does not use a calibration source, so we do not have to check additional attributes.
                     continue;
                 }
                 
-                if (compoundRowRow.CalibrationType != istdRowRow.CalibrationType)
+                if (compoundCalibRow.CalibrationType != istdCalibRow.CalibrationType)
                 {
-                    msgList.Add(new MethodValidationMessage(new CalibrationRowId(compoundRowRow.BatchID, compoundRowRow.SampleID, compoundRowRow.CompoundID, compoundRowRow.LevelID), ((QuantitationDataSet.CalibrationDataTable)compoundRowRow.Table).CalibrationTypeColumn, Resources.Msg_CalibrationTypeMismatch));
+                    msgList.Add(new MethodValidationMessage(new CalibrationRowId(compoundCalibRow.BatchID, compoundCalibRow.SampleID, compoundCalibRow.CompoundID, compoundCalibRow.LevelID), ((QuantitationDataSet.CalibrationDataTable)compoundCalibRow.Table).CalibrationTypeColumn, Resources.Msg_CalibrationTypeMismatch));
                 }
-                if (!compoundRowRow.IsCalibrationSTDPathNameNull() && !istdRowRow.IsCalibrationSTDPathNameNull() &&
-                    compoundRowRow.CalibrationSTDPathName != istdRowRow.CalibrationSTDPathName)
+                if (!compoundCalibRow.IsCalibrationSTDPathNameNull() && !istdCalibRow.IsCalibrationSTDPathNameNull() &&
+                    compoundCalibRow.CalibrationSTDPathName != istdCalibRow.CalibrationSTDPathName)
                 {
-                    msgList.Add(new MethodValidationMessage(new CalibrationRowId(compoundRowRow.BatchID, compoundRowRow.SampleID, compoundRowRow.CompoundID, compoundRowRow.LevelID), ((QuantitationDataSet.CalibrationDataTable)compoundRowRow.Table).CalibrationSTDPathNameColumn, Resources.Msg_CalibrationSTDPathMismatch));
+                    msgList.Add(new MethodValidationMessage(new CalibrationRowId(compoundCalibRow.BatchID, compoundCalibRow.SampleID, compoundCalibRow.CompoundID, compoundCalibRow.LevelID), ((QuantitationDataSet.CalibrationDataTable)compoundCalibRow.Table).CalibrationSTDPathNameColumn, Resources.Msg_CalibrationSTDPathMismatch));
                 }
             }
         }
@@ -1901,7 +1899,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             // You cannot have more than 10 qualifier entries.
             if (qualifierRows.Length > 10)
             {
-                msgList.Add(new MethodValidationMessage(new TargetCompoundRowId(compoundRow.BatchID, compoundRow.SampleID, compoundRow.CompoundID), ((QuantitationDataSet.TargetCompoundDataTable)compoundRow.Table).CompoundNameColumn, String.Format(CultureInfo.CurrentUICulture, Resources.Msg_TooManyQualifiers, qualifierRows.Length, 10), ValidationMessageType.Error, (string)null));
+                msgList.Add(new MethodValidationMessage(new TargetCompoundRowId(compoundRow.BatchID, compoundRow.SampleID, compoundRow.CompoundID), ((QuantitationDataSet.TargetCompoundDataTable)compoundRow.Table).CompoundNameColumn, String.Format(CultureInfo.CurrentUICulture, Resources.Msg_TooManyQualifiers, qualifierRows.Length, 10), ValidationMessageType.Error, null));
                 return;
             }
 
@@ -1914,7 +1912,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                 // for too many qualifiers.
                 if (mzMap.ContainsKey(qualifierRow.MZ))
                 {
-                    msgList.Add(new MethodValidationMessage(new TargetQualifierRowId(qualifierRow.BatchID, qualifierRow.SampleID, qualifierRow.CompoundID, qualifierRow.QualifierID), ((QuantitationDataSet.TargetQualifierDataTable)qualifierRow.Table).MZColumn, String.Format(CultureInfo.CurrentUICulture, Resources.Msg_DuplicateQualifierMZ, qualifierRow.MZ), ValidationMessageType.Warning, (string)null));
+                    msgList.Add(new MethodValidationMessage(new TargetQualifierRowId(qualifierRow.BatchID, qualifierRow.SampleID, qualifierRow.CompoundID, qualifierRow.QualifierID), ((QuantitationDataSet.TargetQualifierDataTable)qualifierRow.Table).MZColumn, String.Format(CultureInfo.CurrentUICulture, Resources.Msg_DuplicateQualifierMZ, qualifierRow.MZ), ValidationMessageType.Warning, null));
                 }
                 else
                 {
@@ -1977,18 +1975,18 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
         /// </summary>
         static CompoundType GetCompoundType(QuantitationDataSet.TargetCompoundRow compoundRow)
         {
-            CompoundType compundType = CompoundType.Target;
+            CompoundType compoundType = CompoundType.Target;
             if (!compoundRow.IsCompoundTypeNull())
             {
                 try
                 {
-                    compundType = (CompoundType)Enum.Parse(typeof(CompoundType), compoundRow.CompoundType);
+                    compoundType = (CompoundType)Enum.Parse(typeof(CompoundType), compoundRow.CompoundType);
                 }
                 catch (Exception)
                 {
                 }
             }
-            return compundType;
+            return compoundType;
         }
     }
 }

@@ -30,7 +30,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             public int Compare(IChromPeak x, IChromPeak y)
             {
                 // Reference-equal peaks compare equal without reading their values.
-                if ((object)x != (object)y)
+                if (x != y)
                 {
                     if (x.Height < y.Height)
                     {
@@ -50,7 +50,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
         {
             public int Compare(IChromPeak x, IChromPeak y)
             {
-                if ((object)x != (object)y)
+                if (x != y)
                 {
                     if (x.Area < y.Area)
                     {
@@ -118,7 +118,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             }
         }
 
-        internal Dictionary<short, IChromPeak> GetPeakAssigment()
+        internal Dictionary<short, IChromPeak> GetPeakAssignment()
         {
             // Rows are target peaks and columns are compounds, with column k matching
             // m_compoundIDs[k].
@@ -262,8 +262,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                 int k = 0;
                 int kBest = -1;
                 double gBest = 0;
-                double g;
-                double g2;
+                double best;
+                double secondBest;
 
                 foreach (short cpdId in m_compoundIDs)
                 {
@@ -273,26 +273,26 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 
                     if (!cpdPeakMap.ContainsKey(cpdId))
                     {
-                        g = 0;
-                        g2 = 0;
+                        best = 0;
+                        secondBest = 0;
 
                         for (int j = 0; j < NTargets; j++)
                         {
                             if (!peakCpdMap.ContainsKey(j))
                             {
-                                double g3 = m_score[j, k];
+                                double score = m_score[j, k];
                                 // Strict comparison against a start of 0 means zero-score peaks
                                 // are never chosen, and ties keep the lower peak index.
-                                if (g3 > g)
+                                if (score > best)
                                 {
-                                    g2 = g;
+                                    secondBest = best;
                                     jSecondBest[k] = jBest[k];
-                                    g = g3;
+                                    best = score;
                                     jBest[k] = j;
                                 }
-                                else if (g3 > g2)
+                                else if (score > secondBest)
                                 {
-                                    g2 = g3;
+                                    secondBest = score;
                                     jSecondBest[k] = j;
                                 }
                             }
@@ -300,9 +300,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 
                         // kBest is the unassigned compound with the highest best score; it only
                         // seeds the tie-break below.
-                        if (g > gBest)
+                        if (best > gBest)
                         {
-                            gBest = g;
+                            gBest = best;
                             kBest = k;
                         }
                     }
@@ -313,14 +313,14 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                 // The tie-break may swap kBest for another compound that wants the same peak, so
                 // both peak and compound come back from this call; a negative result means no
                 // unassigned compound has a positive score left and ends the loop.
-                int i = SelectPeakAndCompoundToAssign(jBest, jSecondBest, ref kBest);
-                if (i < 0 || kBest < 0)
+                int jAssigned = SelectPeakAndCompoundToAssign(jBest, jSecondBest, ref kBest);
+                if (jAssigned < 0 || kBest < 0)
                 {
                     break;
                 }
 
-                peakCpdMap.Add(i, m_compoundIDs[kBest]);
-                cpdPeakMap.Add(m_compoundIDs[kBest], i);
+                peakCpdMap.Add(jAssigned, m_compoundIDs[kBest]);
+                cpdPeakMap.Add(m_compoundIDs[kBest], jAssigned);
             }
 
             HandleUnassignedCompounds(cpdPeakMap);
@@ -364,9 +364,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             }
 
             kBest = kBestR;
-            int jBestR = jBest[kBest];
-
-            return jBestR;
+            return jBest[kBest];
         }
 
         private void HandleUnassignedCompounds(Dictionary<short, int> cpdPeakMap)
