@@ -473,10 +473,10 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
         {
             // Builds a PSetClaireIntegrator from the compound row, the chromatogram and the manual
             // peak's start–end range, and stores its XML in the row's IntegrationParameters.
-            PFIWrapper pfilegen = new PFIWrapper();
+            PFIWrapper pfiWrapper = new PFIWrapper();
             MinMaxRange detectedRange = new MinMaxRange(manualPeak.StartX, manualPeak.EndX);
             PSetClaireIntegrator psClaire = 
-                pfilegen.ProcessManualIntegrationResultForClaire(
+                pfiWrapper.ProcessManualIntegrationResultForClaire(
                                                 compoundRow, 
                                                 chromatogram, 
                                                 detectedRange);
@@ -506,10 +506,10 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             // Qualifier version: the parameters are derived from the parent compound row but
             // written to the qualifier row, and QualifierChangedEventHandler is detached for the
             // same reason.
-            PFIWrapper pfilegen = new PFIWrapper();
+            PFIWrapper pfiWrapper = new PFIWrapper();
             MinMaxRange detectedRange = new MinMaxRange(manualPeak.StartX, manualPeak.EndX);
             PSetClaireIntegrator psClaire = 
-                 pfilegen.ProcessManualIntegrationResultForClaire(
+                 pfiWrapper.ProcessManualIntegrationResultForClaire(
                                                 qualifierRow.TargetCompoundRowParent, 
                                                 chromatogram, detectedRange);
             MethodDataSet methodDataSet = this.MethodSetupSession.MethodDataSet;
@@ -539,7 +539,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 				if ((peakIndex >= 0) &&
 					(peakIndex < peakList.Count))
 				{
-					IChromPeak manualPeak = peakList[peakIndex] as IChromPeak;
+					IChromPeak manualPeak = peakList[peakIndex];
 					QuantitationDataSet.TargetCompoundRow compoundRow =
 						this.methodSetup.FindCompoundById(compoundId);
 
@@ -708,7 +708,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 				if ((peakIndex >= 0) &&
 					(peakIndex < peakList.Count))
 				{
-					IChromPeak manualPeak = peakList[peakIndex] as IChromPeak;
+					IChromPeak manualPeak = peakList[peakIndex];
 					ManualSelectQualifierPeak(compoundRow, qualifierRow, peakList, manualPeak);
 				}
 			}
@@ -960,7 +960,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 					bool isISTD = !compoundRow.IsISTDFlagNull() && compoundRow.ISTDFlag;
 					// Dependent target IDs are looked up once, using the first sample, and reused
 					// for every sample.
-					short[] targetCompoundIDs = ((QuantitationDataSet)batchDataSet).
+					short[] targetCompoundIDs = batchDataSet.
 						GetDependentTargetCompoundIDs(batchId, sampleRows[0].SampleID, compoundRow.CompoundID);
 
 					for (int i = 0; i < sampleRows.Length; i++)
@@ -971,21 +971,21 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 						{
 							// The qualifier row is looked up in the batch, per sample, by the
 							// method qualifier's compound and qualifier IDs.
-							QuantitationDataSet.TargetQualifierRow tQualifierRow =
-								((QuantitationDataSet)batchDataSet).TargetQualifier.FindByBatchIDSampleIDCompoundIDQualifierID(
+							QuantitationDataSet.TargetQualifierRow sampleQualifierRow =
+								batchDataSet.TargetQualifier.FindByBatchIDSampleIDCompoundIDQualifierID(
 									batchId, sampleRow.SampleID, qualifierRow.CompoundID, qualifierRow.QualifierID);
 
-							if (tQualifierRow != null)
+							if (sampleQualifierRow != null)
 							{
 								string dataFilePath = DataItemNavigator.GetFullSampleDataPath(batchDataSet, sampleRow);
 								// Each sample's own file is opened, so GetMeasuredQualifierRatio
 								// takes its fresh-extraction path instead of reading the session's
 								// caches.
 								IMSDataAccess dataAccess = MSDataAccess.OpenSampleData(
-									(QuantitationDataSet)batchDataSet, batchId, sampleRow.SampleID, dataFilePath);
+									batchDataSet, batchId, sampleRow.SampleID, dataFilePath);
 								try
 								{
-									double ratio = GetMeasuredQualifierRatio(dataAccess, tQualifierRow);
+									double ratio = GetMeasuredQualifierRatio(dataAccess, sampleQualifierRow);
 									if (ratio >= 0)
 									{
 										ratioSum += ratio;
@@ -1249,7 +1249,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             }
             if (batchRow.IsDataFileNameNull())
             {
-                Trace.WriteLineIf(ts.TraceError, "Null sample data directory", CatError);
+                Trace.WriteLineIf(TraceSwitches.TraceError, "Null sample data directory", CatError);
                 throw new ArgumentException(String.Format(
                     CultureInfo.CurrentUICulture,
                     ExceptionMessages.ErrMsg_NullSampleDataPath));
@@ -1258,7 +1258,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             string sampleDirPath = DataItemNavigator.GetFullSampleDataPath(batchDataSet, batchRow);
 
             this.dataAccess = MSDataAccess.OpenSampleData(
-                (QuantitationDataSet)batchDataSet, batchId, sampleId, sampleDirPath);
+                batchDataSet, batchId, sampleId, sampleDirPath);
             // Background subtraction is applied only when the batch attributes enable it.
             SubtractBackgroundIfNeeded();
 
@@ -1280,7 +1280,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             this.methodSetup.MethodDataSet.SetSampleNameAndPath(sampleDirPath);
             IMSDataAccess previous = this.dataAccess;
             this.dataAccess = MSDataAccess.OpenSampleData(
-                this.methodSetup.MethodDataSet, -1, -1, Path.GetFullPath(sampleDirPath));
+                this.methodSetup.MethodDataSet, MethodSetupSession.BatchID, MethodSetupSession.SampleID, Path.GetFullPath(sampleDirPath));
             if (previous != null)
             {
                 previous.CloseSampleData();
@@ -1304,10 +1304,10 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             }
             else
             {
-                string dataSetName = this.dataAccess.SampleDataPath;
+                string sampleDataPath = this.dataAccess.SampleDataPath;
                 this.dataAccess.CloseSampleData();
                 this.dataAccess = MSDataAccess.OpenSampleData(
-                    this.methodSetup.MethodDataSet, -1, -1, Path.GetFullPath(dataSetName));
+                    this.methodSetup.MethodDataSet, MethodSetupSession.BatchID, MethodSetupSession.SampleID, Path.GetFullPath(sampleDataPath));
             }
         }
 
@@ -1341,7 +1341,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 
             // New compound IDs start at the first unused ID and rise by one per created compound.
             // A compound skipped for having no time segment uses no ID.
-            short compoundId = this.methodSetup.MethodDataSet.FindUnusedCompoundID(-1, -1);
+            short compoundId = this.methodSetup.MethodDataSet.FindUnusedCompoundID(MethodSetupSession.BatchID, MethodSetupSession.SampleID);
 
 
             for (int i = 0; i < compoundMap.Count; i++)
@@ -1379,7 +1379,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 
                 // find the maximum signal product ion in its time segment -
                 // as the set of transitions may not have the maximum signal in all timesegments
-                bool isFallbackSegment = true;
+                bool createQualifiers = true;
                 // Each product ion is extracted and integrated with the default integrator. The
                 // ion whose largest peak signal is highest becomes the quantifier, and that peak's
                 // RT and time segment are kept: signals 200, 1000 and 500 pick index 1.
@@ -1429,18 +1429,18 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                 }
 
                 // No ion gave a positive signal: the first ion becomes the quantifier in the first
-                // segment, its RT stays 0, and isFallbackSegment is set false, so no qualifiers
+                // segment, its RT stays 0, and createQualifiers is set false, so no qualifiers
                 // are created.
                 if (maxSignalProductIndex == -1)
                 {
                     maxSignalProductIndex = 0;
-                    isFallbackSegment = false;
+                    createQualifiers = false;
                     maxSeg = firstSeg;
                 }
 
                 // create the TargetCompound entry
                 Trace.WriteLine("Creating target compound row with compoundId = " + compoundId);
-                TargetCompoundRowId id = new TargetCompoundRowId(-1, -1, compoundId);
+                TargetCompoundRowId id = new TargetCompoundRowId(MethodSetupSession.BatchID, MethodSetupSession.SampleID, compoundId);
                 QuantitationDataSet.TargetCompoundRow compoundRow = this.methodSetup.MethodDataSet.AddCompoundFromAcquisition(
                     id, maxSeg, acqCompound, productMzs[maxSignalProductIndex], maxProductRT);
 
@@ -1449,7 +1449,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                 this.ionResponseTable[GetResponseKey(compoundRow)] = productSignals[maxSignalProductIndex];
 
                 // create the qualifier entries
-                if (isFallbackSegment)
+                if (createQualifiers)
                 {
                     // The remaining ions become qualifiers numbered from 0 in product order, with
                     // relative response 100 × own signal / quantifier signal; signals 200, 1000
@@ -1460,7 +1460,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                     {
                         if (productIndex != maxSignalProductIndex)
                         {
-                            TargetQualifierRowId qId = new TargetQualifierRowId(-1, -1, compoundId, qualifierId);
+                            TargetQualifierRowId qId = new TargetQualifierRowId(MethodSetupSession.BatchID, MethodSetupSession.SampleID, compoundId, qualifierId);
                             double productRelativeResponse = 100.0 * productSignals[productIndex] / productSignals[maxSignalProductIndex];
                             QuantitationDataSet.TargetQualifierRow qualRow = this.methodSetup.MethodDataSet.AddQualifierFromAcquisition(
                                 qId, acqCompound, productMzs[productIndex], productRelativeResponse);
@@ -1581,7 +1581,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                     int convertedCount = 0;
 
                     QuantitationDataSet.TargetQualifierRow convertedQualifierRow = null;
-                    double converedQualifierRespone = 1.0;
+                    double convertedQualifierResponse = 1.0;
                     foreach (QuantitationDataSet.TargetCompoundRow candidate in candidateList)
                     {
                         string candidateRespKey = GetResponseKey(candidate);
@@ -1602,10 +1602,10 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                                 // An existing qualifier's relative response is rescaled from its
                                 // old primary to the winner: 40 under a candidate signal of 500,
                                 // against a winner signal of 1000, becomes 20.
-                                converedQualifierRespone = qRow.RelativeResponse * candidateSignal / maxSignal;
+                                convertedQualifierResponse = qRow.RelativeResponse * candidateSignal / maxSignal;
                                 string qualifierRespKey = GetResponseKey(candidate, qRow);
                                 convertedQualifierRow = this.methodSetup.MethodDataSet.ConvertQualifier(
-                                    qRow, maxSignalCompoundRow, nextQualifierId, converedQualifierRespone);
+                                    qRow, maxSignalCompoundRow, nextQualifierId, convertedQualifierResponse);
 
                                 string convertedRespKey = GetResponseKey(maxSignalCompoundRow, convertedQualifierRow);
                                 // The response entry moves from the old key to the key of the
@@ -1618,12 +1618,12 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                             }
 
                             // convert the candidate into a qualifier on the main target candidate compound
-                            converedQualifierRespone = (maxSignal != 0.0 ? 100 * candidateSignal / maxSignal : 0.0);
+                            convertedQualifierResponse = (maxSignal != 0.0 ? 100 * candidateSignal / maxSignal : 0.0);
                             // The candidate itself becomes a qualifier at 100 × its signal /
                             // winner signal, so 500 against 1000 gives 50; a zero winner signal
                             // gives 0.
                             convertedQualifierRow = this.methodSetup.MethodDataSet.ConvertQuantIonToQualifier(
-                                candidate, maxSignalCompoundRow, nextQualifierId, converedQualifierRespone);
+                                candidate, maxSignalCompoundRow, nextQualifierId, convertedQualifierResponse);
 
                             string convertedSignalKey = GetResponseKey(maxSignalCompoundRow, convertedQualifierRow);
                             // The candidate's response moves to the new qualifier key, and its
@@ -1655,8 +1655,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 
             MethodDataSet methodDataSet = this.MethodSetupSession.MethodDataSet;
             
-            targetCompoundRow.BatchID = -1;
-            targetCompoundRow.SampleID = -1;
+            targetCompoundRow.BatchID = MethodSetupSession.BatchID;
+            targetCompoundRow.SampleID = MethodSetupSession.SampleID;
             targetCompoundRow.CompoundID = compoundId;
             targetCompoundRow.CompoundName = "Compound_" + (compoundId + 1);
             targetCompoundRow.ISTDFlag = false;
@@ -1673,12 +1673,12 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 
             // Before any peak is found, the RT is the centre of rtRange and both deltas are half
             // its width: 4.0–6.0 gives an RT of 5.0 and deltas of 1.0.
-            double length = 0.5 * (rtRange.End - rtRange.Start);
+            double halfWidth = 0.5 * (rtRange.End - rtRange.Start);
             double center = 0.5 * (rtRange.End + rtRange.Start);
             double halfWindow = QuantitationConfig.RetentionTimeWindow / 2;
             targetCompoundRow.RetentionTime = center;
-            targetCompoundRow.LeftRetentionTimeDelta = length;
-            targetCompoundRow.RightRetentionTimeDelta = length;
+            targetCompoundRow.LeftRetentionTimeDelta = halfWidth;
+            targetCompoundRow.RightRetentionTimeDelta = halfWidth;
 
             // The row is added to the table before the peak search below, which extracts the
             // chromatogram for this row.
@@ -2014,23 +2014,23 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             // and peaks at 137.9 (height 300) and 138.2 (height 800) moves the m/z to 138.2.
             double mzStart = mzRange.Start;
             double mzEnd = mzRange.End;
-            double clsMZ = compoundRow.MZ;
-            double clsHght = 0.0;
+            double maxPeakMZ = compoundRow.MZ;
+            double maxPeakHeight = 0.0;
             foreach (IPeak peak in peakList)
             {
                 double mz = peak.CenterX;
-                double hgt = peak.Height;
-                if ((mz > mzStart) && (mz < mzEnd) && (hgt > clsHght))
+                double height = peak.Height;
+                if ((mz > mzStart) && (mz < mzEnd) && (height > maxPeakHeight))
                 {
-                    clsMZ = mz;
-                    clsHght = hgt;
+                    maxPeakMZ = mz;
+                    maxPeakHeight = height;
                 }
 
             }
             // With no positive-height peak inside the window, the m/z is left as it was.
-            if (clsHght > 0)
+            if (maxPeakHeight > 0)
             {
-                this.methodSetup.MethodDataSet.UpdateMZ(compoundRow.CompoundID, clsMZ);
+                this.methodSetup.MethodDataSet.UpdateMZ(compoundRow.CompoundID, maxPeakMZ);
             }
             // else: we didn't have luck finding a peak that is the same as mz (specified by user)
             // within the search margin, so don't try an alternative mz for the maximum peak
@@ -2074,24 +2074,24 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 
             double mzStart = mzRange.Start;
             double mzEnd = mzRange.End;
-            double clsMZ = qualifierRow.MZ;
-            double clsHght = 0.0;
+            double maxPeakMZ = qualifierRow.MZ;
+            double maxPeakHeight = 0.0;
             foreach (IPeak peak in peakList)
             {
                 double mz = peak.CenterX;
-                double hgt = peak.Height;
-                if ((mz > mzStart) && (mz < mzEnd) && (hgt > clsHght))
+                double height = peak.Height;
+                if ((mz > mzStart) && (mz < mzEnd) && (height > maxPeakHeight))
                 {
-                    clsMZ = mz;
-                    clsHght = hgt;
+                    maxPeakMZ = mz;
+                    maxPeakHeight = height;
                 }
             }
             // The qualifier m/z changes only when a positive-height peak was found inside its
             // window.
-            if (clsHght > 0)
+            if (maxPeakHeight > 0)
             {
                 this.methodSetup.MethodDataSet.UpdateQualifierMZ(
-                    qualifierRow.CompoundID, qualifierRow.QualifierID, clsMZ);
+                    qualifierRow.CompoundID, qualifierRow.QualifierID, maxPeakMZ);
             }
             // else: we didn't have luck finding a peak that is the same as mz (specified by user)
             // within the search margin, so don't try an alternative mz for the maximum peak
@@ -2116,9 +2116,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 
             PSetMSPeakFilter psPeakFilter = new PSetMSPeakFilter();
 
-            fpp.PeakFilterParameters = (IPSetPeakFilter)psPeakFilter;
+            fpp.PeakFilterParameters = psPeakFilter;
             IPeakList outPeakList = null;
-            fp.FindPeaks((IFXData)spectrum, (IFindPeaksParameters)fpp, out outPeakList);
+            fp.FindPeaks(spectrum, fpp, out outPeakList);
 
             return outPeakList;
         }
@@ -2150,7 +2150,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 			// Method-level rows only (batch and sample -1). A negative compoundId selects all
 			// qualifiers; a valid compoundId with a negative qualifierId selects all of that
 			// compound's; (4, 1) adds CompoundID=4 AND QualifierID=1.
-			string query = "BatchID=" + (short) -1 + " AND SampleID=" + (short) -1;
+			string query = "BatchID=" + MethodSetupSession.BatchID + " AND SampleID=" + MethodSetupSession.SampleID;
 			if (compoundId >= 0)
 			{
 				query += " AND CompoundID=" + compoundId;
@@ -2503,7 +2503,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 				compoundRow.ISTDFlag)
 			{
 				QuantitationDataSet.TargetCompoundRow[] relatedRows =
-					this.methodSetup.MethodDataSet.GetDependentTargetCompounds(-1, -1, compoundRow.CompoundID);
+					this.methodSetup.MethodDataSet.GetDependentTargetCompounds(MethodSetupSession.BatchID, MethodSetupSession.SampleID, compoundRow.CompoundID);
 				foreach (QuantitationDataSet.TargetCompoundRow relatedRow in relatedRows)
 				{
 					// force recalc of the chromatogram and peakList, but no need to recalc
@@ -2656,7 +2656,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 					{
 						// update ion response, (relative response updated for qualifiers)
 						this.ionResponseTable[GetResponseKey(compoundRow)] = compoundRow.QuantitateByHeight ?
-							((IPeak) selectedPeak).Height : selectedPeak.Area;
+							selectedPeak.Height : selectedPeak.Area;
 					}
 				}
 				catch (Exception e)
@@ -2709,7 +2709,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 						// update ion response, (relative response updated for this qualifier)
 						this.ionResponseTable[GetResponseKey(compoundRow, qualifierRow)] =
 							compoundRow.QuantitateByHeight ?
-							((IPeak) selectedPeak).Height : selectedPeak.Area;
+							selectedPeak.Height : selectedPeak.Area;
 					}
                 }
                 catch (Exception e)

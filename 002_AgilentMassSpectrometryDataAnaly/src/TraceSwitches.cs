@@ -5,7 +5,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
     /// <devdoc>
     /// TraceSwitches are initialized from the application configuration file.
     /// </devdoc>
-    internal class ts
+    internal class TraceSwitches
     {
         /// <summary>
         /// This name must match the switch entry in the application configuration file.
