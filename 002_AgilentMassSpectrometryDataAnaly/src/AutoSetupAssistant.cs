@@ -277,7 +277,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 
             MethodDataSet dataSet = compoundSetup.MethodSetupSession.MethodDataSet;
 
-            short compoundId = dataSet.FindUnusedCompoundID(-1, -1);
+            short compoundId = dataSet.FindUnusedCompoundID(MethodSetupSession.BatchID, MethodSetupSession.SampleID);
             IRange acqTimeRange = compoundSetup.DataAccess.GetChromatographicRange();
             RangeCollection timeSegments = compoundSetup.DataAccess.GetTimeSegmentRanges();
 
@@ -292,23 +292,23 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                     // skipped too.
                     if (!foundIonsByPrecursorMz.ContainsKey(precursorMz))
                     {
-                        List<Transition> levels = transitionsByPrecursorMz[precursorMz];
-                        if (levels.Count > 0)
+                        List<Transition> transitions = transitionsByPrecursorMz[precursorMz];
+                        if (transitions.Count > 0)
                         {
                             // The first transition grouped under a precursor becomes the target,
                             // and at most the next 10 become qualifiers. Any further transitions
                             // are dropped. The order is the order in which the transitions were
                             // added to the dictionary.
-                            Transition lvl1 = levels[0];
-                            QuantitationDataSet.TargetCompoundRow compoundRow = compoundSetup.CreateCompoundRowFromSampleData(compoundId, lvl1, acqTimeRange, timeSegments);
-                            if (levels.Count > 1)
+                            Transition targetTransition = transitions[0];
+                            QuantitationDataSet.TargetCompoundRow compoundRow = compoundSetup.CreateCompoundRowFromSampleData(compoundId, targetTransition, acqTimeRange, timeSegments);
+                            if (transitions.Count > 1)
                             {
-                                int qualifiers = levels.Count - 1;
+                                int qualifiers = transitions.Count - 1;
                                 qualifiers = Math.Min(qualifiers, 10);
                                 for (short q = 0; q < qualifiers; ++q)
                                 {
-                                    Transition lvl2 = levels[q + 1];
-                                    compoundSetup.CreateQualifierRowFromSampleData(q, compoundRow, lvl2);
+                                    Transition qualifierTransition = transitions[q + 1];
+                                    compoundSetup.CreateQualifierRowFromSampleData(q, compoundRow, qualifierTransition);
                                 }
                             }
                             // The IDs go up from the first unused ID without another lookup. This
@@ -451,9 +451,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                 }
                 else
                 {
-                    List<Transition> levels = new List<Transition>();
-                    levels.Add(tr);
-                    transitionsByPrecursorMZ.Add(precMz, levels);
+                    List<Transition> transitions = new List<Transition>();
+                    transitions.Add(tr);
+                    transitionsByPrecursorMZ.Add(precMz, transitions);
                 }
             }
             return transitionsByPrecursorMZ;
@@ -465,7 +465,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 
             MethodDataSet dataSet = compoundSetup.MethodSetupSession.MethodDataSet;
 
-            short compoundId = dataSet.FindUnusedCompoundID(-1, -1);
+            short compoundId = dataSet.FindUnusedCompoundID(MethodSetupSession.BatchID, MethodSetupSession.SampleID);
             IRange acqTimeRange = compoundSetup.DataAccess.GetChromatographicRange();
             RangeCollection timeSegments = compoundSetup.DataAccess.GetTimeSegmentRanges();
 
@@ -508,13 +508,13 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             {
                 foreach (double m in ions[polarity])
                 {
-                    Transition diaTr = new Transition(polarity, m);
-                    string key = diaTr.Key;
+                    Transition simTransition = new Transition(polarity, m);
+                    string key = simTransition.Key;
                     // SIM ions are merged into the MRM table by key, so a SIM entry never replaces
                     // an MRM entry with the same key.
                     if (!trs.ContainsKey(key))
                     {
-                        trs.Add(key, diaTr);
+                        trs.Add(key, simTransition);
                     }
                 }
             }
@@ -561,7 +561,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                     // reloaded.
                     if (this.externallyDefinedParams == false || this.config == null)
                     {
-                        this.config = new CompoundIdentificationParams("CompoundIdentConfig.XML");
+                        this.config = new CompoundIdentificationParams(CompoundIdentificationParams.CONFIG_XML_FILE);
                     }
 
                     this.deconvolutionResults = chromSource.RunDeconvolution(p);
@@ -737,13 +737,13 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
         QuantitationDataSet.TargetCompoundRow CreateCompoundFromComponent(Component component)
         {
             MethodDataSet dataSet = compoundSetup.MethodSetupSession.MethodDataSet;
-            QuantitationDataSet.TargetCompoundRow targetCompoundRow = null;
+            QuantitationDataSet.TargetCompoundRow targetCompoundRow;
 
-            short compoundId = dataSet.FindUnusedCompoundID(-1, -1);
+            short compoundId = dataSet.FindUnusedCompoundID(MethodSetupSession.BatchID, MethodSetupSession.SampleID);
 
             targetCompoundRow = dataSet.TargetCompound.NewTargetCompoundRow();
-            targetCompoundRow.BatchID = -1;
-            targetCompoundRow.SampleID = -1;
+            targetCompoundRow.BatchID = MethodSetupSession.BatchID;
+            targetCompoundRow.SampleID = MethodSetupSession.SampleID;
             targetCompoundRow.CompoundID = compoundId;
             dataSet.InitTargetCompoundRow(targetCompoundRow);
             targetCompoundRow.Integrator = (compoundSetup.DataAccess.ChromatographyType == ChromatographyType.LC) ?
@@ -823,8 +823,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                 {
                     // Additional peaks are considered qualifiers.
                     QuantitationDataSet.TargetQualifierRow qualifierRow = dataSet.TargetQualifier.NewTargetQualifierRow();
-                    qualifierRow.BatchID = -1;
-                    qualifierRow.SampleID = -1;
+                    qualifierRow.BatchID = MethodSetupSession.BatchID;
+                    qualifierRow.SampleID = MethodSetupSession.SampleID;
                     qualifierRow.CompoundID = compoundId;
                     // QualifierID is taken before verification, so a qualifier that fails the
                     // check leaves a gap in the numbering.
@@ -880,10 +880,10 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                 IChromPeak targetPeak = null;
                 double peakResponse;
                 double largestResponse = 0;
-                bool interpreteAsHeight = compoundRow.QuantitateByHeight;
+                bool quantByHeight = compoundRow.QuantitateByHeight;
                 foreach (IChromPeak peak in peakList)
                 {
-                    peakResponse = (interpreteAsHeight ? peak.Height : peak.Area);
+                    peakResponse = (quantByHeight ? peak.Height : peak.Area);
                     if (peakResponse > largestResponse)
                     {
                         largestResponse = peakResponse;
@@ -1075,7 +1075,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 
             // Get all compounds in the method
             QuantitationDataSet.TargetCompoundRow[] targetCompounds = (QuantitationDataSet.TargetCompoundRow[])dataSet.TargetCompound.Select();
-            Dictionary<string, QuantitationDataSet.TargetCompoundRow> hash = new Dictionary<string, QuantitationDataSet.TargetCompoundRow>(targetCompounds.Length);
+            Dictionary<string, QuantitationDataSet.TargetCompoundRow> keptRowsByKey = new Dictionary<string, QuantitationDataSet.TargetCompoundRow>(targetCompounds.Length);
             foreach (QuantitationDataSet.TargetCompoundRow row in targetCompounds)
             {
                 string cmpdName = row.GetCompoundName();
@@ -1085,11 +1085,10 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                 // one.
                 string key = (cas != null  &&  cas != "") ? cas : cmpdName;
                 
-                bool exists = hash.ContainsKey(key);
-                if (exists)
+                if (keptRowsByKey.ContainsKey(key))
                 {
                     // Determine if this item has a higher score than the existing item
-                    QuantitationDataSet.TargetCompoundRow existingRow = hash[key];
+                    QuantitationDataSet.TargetCompoundRow existingRow = keptRowsByKey[key];
                     // If the two scores are equal, the later row wins and the earlier row is
                     // removed. The dictionary always holds the row that is currently kept for each
                     // key.
@@ -1100,13 +1099,13 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                     else
                     {
                         dataSet.TargetCompound.RemoveTargetCompoundRow(existingRow);
-                        hash.Remove(key);
-                        hash.Add(key, row);
+                        keptRowsByKey.Remove(key);
+                        keptRowsByKey.Add(key, row);
                     }
                 }
                 else
                 {
-                    hash.Add(key, row);
+                    keptRowsByKey.Add(key, row);
                 }
             }
         }
@@ -1146,8 +1145,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
         private static string GetComponentString(Component component)
         {
             CultureInfo culture = CultureInfo.CurrentUICulture;
-            string unlocalizedStr = Properties.Resources.TargetStr_Component;
-            return string.Format(culture, unlocalizedStr, component.AssignedRT.ToString(rtFormat, CultureInfo.CurrentUICulture),
+            string componentFormat = Properties.Resources.TargetStr_Component;
+            return string.Format(culture, componentFormat, component.AssignedRT.ToString(rtFormat, CultureInfo.CurrentUICulture),
                 component.LargestPeak.MZ.ToString(mzFormat, CultureInfo.CurrentUICulture));
         }
 
@@ -1179,8 +1178,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
         {
             // Get the number of rows
             int compoundCount = dataSet.TargetCompound.Rows.Count + 1;
-            string compoundName = "Compound_" + compoundCount;
-            return compoundName;
+            return "Compound_" + compoundCount;
         }
     }
 }

@@ -201,14 +201,13 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                     // the samples were imported in.
                     foreach (double levelCon in sortedLevels)
                     {
-                        double conAsLevelNum = (double)levelCon;
-                        string levelName = levelConcentrations[conAsLevelNum];
+                        string levelName = levelConcentrations[levelCon];
 
                         CalibrationRowId calibrationRowId = new CalibrationRowId(
                             compoundRow.BatchID, compoundRow.SampleID, compoundRow.CompoundID, levelRowNum);
 
                         _methodSetup.MethodDataSet.AddCalibrationLevel(calibrationRowId,
-                            CalibrationType.Amount, levelName, conAsLevelNum);
+                            CalibrationType.Amount, levelName, levelCon);
 
                         levelRowNum++;
                     }
@@ -286,8 +285,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                 // The batch and sample ID pair (-1, -1) selects the method-level batch whose
                 // compounds make up the method. A null from this lookup is not guarded.
                 QuantitationDataSet.BatchRow batchRow =
-                    ((QuantitationDataSet)_methodSetup.MethodDataSet).Batch.
-                        FindByBatchIDSampleID((short)(-1), (short)(-1));
+                    _methodSetup.MethodDataSet.Batch.
+                        FindByBatchIDSampleID(MethodSetupSession.BatchID, MethodSetupSession.SampleID);
                 QuantitationDataSet.TargetCompoundRow[] compoundRows =
                     batchRow.GetTargetCompoundRows();
 
@@ -357,15 +356,15 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             string[] dilutionArray = dilutions.Split();
 
             // if the dilution is valid, then add it
-            List<string> targetDilution = new List<string>();
+            List<string> validPatterns = new List<string>();
             foreach (string dilutionPattern in dilutionArray)
             {
                 if (ValidateDilutionPattern(dilutionPattern) == null)
-                    targetDilution.Add(dilutionPattern);
+                    validPatterns.Add(dilutionPattern);
             }
 
             // return validated dilution array
-            return targetDilution.ToArray();
+            return validPatterns.ToArray();
         }
 
 
@@ -377,8 +376,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
         public string ValidateSetup()
         {
             QuantitationDataSet.BatchRow globalBatch =
-                ((QuantitationDataSet)_methodSetup.MethodDataSet).Batch.
-                FindByBatchIDSampleID((short)(-1), (short)(-1));
+                _methodSetup.MethodDataSet.Batch.
+                FindByBatchIDSampleID(MethodSetupSession.BatchID, MethodSetupSession.SampleID);
             QuantitationDataSet.TargetCompoundRow[] compoundRows =
                 globalBatch.GetTargetCompoundRows();
 
@@ -621,9 +620,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                 string escapedCmpName = compName.Replace("\'", "\'\'");
                 QuantitationDataSet.TargetCompoundRow[] compoundRows
                     = (QuantitationDataSet.TargetCompoundRow[])
-                    ((QuantitationDataSet)_methodSetup.MethodDataSet).TargetCompound
-                    .Select("BatchID=" + (short)(-1) + " AND SampleID="
-                        + (short)(-1) + " AND CompoundName=\'" + escapedCmpName + "\'");
+                    _methodSetup.MethodDataSet.TargetCompound
+                    .Select("BatchID=" + MethodSetupSession.BatchID + " AND SampleID="
+                        + MethodSetupSession.SampleID + " AND CompoundName=\'" + escapedCmpName + "\'");
 
                 // Missing names are collected rather than thrown at once, so every matching
                 // compound is still updated before the combined error is raised.

@@ -34,9 +34,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             List<IonPeak> selectedIons = new List<IonPeak>();
             // The sort is taken as ascending, so reversing it puts the most abundant ion first;
             // that ion becomes the quantifier.
-            List<IonPeak> byAbuncance = component.SortIonsByAbundance();
-            byAbuncance.Reverse();
-            foreach (IonPeak ionPeak in byAbuncance)
+            List<IonPeak> byAbundance = component.SortIonsByAbundance();
+            byAbundance.Reverse();
+            foreach (IonPeak ionPeak in byAbundance)
             {
                 // The bound is strict: an ion at exactly minMz is never selected.
                 if (ionPeak.MZ > minMz)

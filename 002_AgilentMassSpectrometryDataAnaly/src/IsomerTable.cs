@@ -145,14 +145,13 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             }
             CompoundData compoundData = m_compoundSetup.GetCompoundData(isomers[0].CompoundID);
             IChromPeakList peakList = compoundData.PeakList;
-            IChromPeak currPeak = compoundData.SelectedPeak;
             if (peakList.Count > 1)
             {
                 bool quantitateByHeight = isomers[0].QuantitateByHeight;
                 // Peaks are ranked by height or area to match how the group is quantitated,
                 // largest first.
-                List<IChromPeak> keys = SortPeaksInDecreasingOrder(peakList, quantitateByHeight);
-                PeakTable peakTable = new PeakTable(keys, quantitateByHeight);
+                List<IChromPeak> sortedPeaks = SortPeaksInDecreasingOrder(peakList, quantitateByHeight);
+                PeakTable peakTable = new PeakTable(sortedPeaks, quantitateByHeight);
                 QuantitationDataSet.TargetQualifierRow[] targetQualifiers;
 
                 QualifierData qualifierData;
@@ -180,7 +179,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
         private void AssignIsomerPeaks(List<QuantitationDataSet.TargetCompoundRow> isomers, Dictionary<short, IChromPeak> peakMap)
         {
             short compoundId;
-            IChromPeak currPeak;
+            IChromPeak qualifierPeak;
             IChromPeak newPeak;
             foreach (QuantitationDataSet.TargetCompoundRow compoundRow in isomers)
             {
@@ -202,12 +201,12 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                             // recomputed and the qualifier's selected peak is read again.
                             m_compoundSetup.InvalidateQualifierData(qualifierRow);
                             m_compoundSetup.UpdateQualifierRatios(compoundRow.CompoundID, qualifierRow.QualifierID);
-                            currPeak = m_compoundSetup.GetQualifierData(compoundRow.CompoundID, qualifierRow.QualifierID).SelectedPeak;
+                            qualifierPeak = m_compoundSetup.GetQualifierData(compoundRow.CompoundID, qualifierRow.QualifierID).SelectedPeak;
                             // A qualifier may have no selected peak at the new time; its response
                             // is then left as is.
-                            if (currPeak != null)
+                            if (qualifierPeak != null)
                             {
-                                m_compoundSetup.UpdateIonResponseTable(qualifierRow, currPeak.Area, currPeak.Height);
+                                m_compoundSetup.UpdateIonResponseTable(qualifierRow, qualifierPeak.Area, qualifierPeak.Height);
                             }
                         }
                     }
@@ -217,22 +216,22 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 
         private static List<IChromPeak> SortPeaksInDecreasingOrder(IChromPeakList peakList, bool sortByHeight)
         {
-            List<IChromPeak> keys = new List<IChromPeak>(peakList.Count);
+            List<IChromPeak> sortedPeaks = new List<IChromPeak>(peakList.Count);
             foreach (IChromPeak peak in peakList)
             {
-                keys.Add(peak);
+                sortedPeaks.Add(peak);
             }
             if (sortByHeight)
             {
-                keys.Sort(new PeakTable.HeightComparer());
+                sortedPeaks.Sort(new PeakTable.HeightComparer());
             }
             else
             {
-                keys.Sort(new PeakTable.AreaComparer());
+                sortedPeaks.Sort(new PeakTable.AreaComparer());
             }
             // The comparers sort ascending, so reversing puts the biggest peak first.
-            keys.Reverse();
-            return keys;
+            sortedPeaks.Reverse();
+            return sortedPeaks;
         }
 
 

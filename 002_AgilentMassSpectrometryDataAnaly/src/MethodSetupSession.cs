@@ -154,7 +154,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             {
                 try
                 {
-                    ((QuantitationDataSet)MethodDataSet).ColumnEventsDisabled = true;
+                    MethodDataSet.ColumnEventsDisabled = true;
                     assistant.CreateMethodFromScanData(sampleDataDir);
                 }
                 catch (Exception e)
@@ -163,7 +163,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                 }
                 finally
                 {
-                    ((QuantitationDataSet)MethodDataSet).ColumnEventsDisabled = false;
+                    MethodDataSet.ColumnEventsDisabled = false;
                 }
             }
 
